@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Views.Contents {
+
+    /// <summary>
+    /// ProductionRadiiCollectionDataView
+    /// </summary>
+    public partial class ProductionRadiiCollectionDataView : UserControl {
+
+        public ProductionRadiiCollectionDataView() {
+            // Loads the XAML; ProdctionRadiiGrid and RadiusColumn stay null until then.
+            InitializeComponent();
+        }
+    }
+}
