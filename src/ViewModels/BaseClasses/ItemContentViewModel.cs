@@ -4,7 +4,6 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Behaviors;
-using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Exceptions;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Interfaces;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Interfaces;
 

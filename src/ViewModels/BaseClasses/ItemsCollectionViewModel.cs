@@ -15,7 +15,6 @@ using Microsoft.Practices.Prism.PubSubEvents;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Events;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Interfaces;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.MockUps;
-using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Types;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Utility;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Interfaces;
 using IDataErrorInfo = System.ComponentModel.IDataErrorInfo;

@@ -477,10 +477,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 // existing error on the upper tool selection stays unchanged.
                 if (sheet != null && toolPiston != null && toolDie != null)
                 {
-                    // check if coating, foil and temper grade definitions exist for material
+                    // check if coating, foil and scratch-free definitions exist for material
                     var coatingTypeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetCoating);
-                    var completeLaminateTypeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetCompleteLaminateType);
-                    var temperGradeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetTemperGrade);
+                    var completeLaminateTypeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetFoilType);
+                    var temperGradeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetScratchFree);
 
                     // get tool group pairs
                     var toolGroupPairs =

@@ -696,7 +696,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                         }
                         SetForeignkeyPropertiesToNull(FormularyAssignment.Machine);
                         break;
-                    case FormularyAssignment.Toolset:
+                    case FormularyAssignment.ToolGroupCombination:
                         // A tool set assignment needs both the upper and the lower tool group.
                         if ((ToolPistonGroup == null) || (ToolDieGroup == null))
                         {
@@ -707,7 +707,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                             Item.TryAssignToToolGroupCombination(material, toolPistonGroup, toolDieGroup, ApplicationSettings.UnitSystemType, out tryAssignResult);
                             this.DataErrorInfoBehavior.SetError(propName, tryAssignResult);
                         }
-                        SetForeignkeyPropertiesToNull(FormularyAssignment.Toolset);
+                        SetForeignkeyPropertiesToNull(FormularyAssignment.ToolGroupCombination);
                         break;
                     default:
                         break;
@@ -747,7 +747,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                         this.toolDieGroup = null;
                         OnPropertyChanged(() => ToolDieGroup);
                         break;
-                    case FormularyAssignment.Toolset:
+                    case FormularyAssignment.ToolGroupCombination:
                         this.machine = null;
                         OnPropertyChanged(() => Machine);
                         break;

@@ -3,9 +3,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     using System.ComponentModel;
     using System.Windows.Input;
 
-    using Models;
     using BaseClasses;
-    using Behaviors;
     using Interfaces;
     using Infrastructure.Behaviors;
     using Infrastructure.Interfaces;

@@ -11,7 +11,6 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     
     using BaseClasses;
     using Interfaces;
-    using Behaviors;
     using Infrastructure.BaseClasses;
     using Infrastructure.Behaviors;
     using Infrastructure.Constants;

@@ -191,7 +191,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             foreach (ProductionRadiusViewModel viewModel in this.Items)
             {
                 double output;
-                if (PhysicalValue.TryParse(viewModel.InclusiveAngle, (int)PhysicalUnit.SystemAngleUnit, out output) == false)
+                if (PhysicalValue.TryParse(viewModel.InclusiveAngle, PhysicalUnit.SystemAngleUnit, out output) == false)
                 {
                     // An angle that cannot be parsed sorts as 0, ahead of every valid angle, and
                     // two unparsable rows collide on the same key.

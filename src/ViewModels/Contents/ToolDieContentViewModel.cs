@@ -51,7 +51,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
             // In design mode no subscriptions are made, so the designer never touches the event
             // aggregator.
-            if (!MockUps.DesignMode.IsInDesignMode)
+            if (!Infrastructure.MockUps.DesignMode.IsInDesignMode)
             {
                 // The UIThread option raises the AllToolDieGroups change on the UI thread, where
                 // bound views expect property notifications.

@@ -10,7 +10,6 @@ using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Events;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Interfaces;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.BaseClasses;
-using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Factories;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Items;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Items.Behaviors;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.ItemsCollections;

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Windows.Input;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Events;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Interfaces;
-using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Behaviors;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.BaseClasses;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Properties;
 using Microsoft.Practices.Prism.Commands;

@@ -4,7 +4,6 @@ using Microsoft.Practices.Prism.Mvvm;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.BaseClasses;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Constants;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Interfaces;
-using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.BaseClasses;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.BaseClasses;
 
 namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Items

@@ -61,7 +61,6 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// the newly set item.
     /// </summary>
     protected override void OnSetPropertiesFromItem() {
-      base.OnSetPropertiesFromItem();
 
       if (HasItem == true) {
         OnItemPropertyChanged(() => Item.Name);

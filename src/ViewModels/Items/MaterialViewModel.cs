@@ -50,7 +50,6 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// item.
     /// </summary>
     protected override void OnSetPropertiesFromItem() {
-      base.OnSetPropertiesFromItem();
 
       if (HasItem == true) {
         OnItemPropertyChanged(() => Item.Name);

@@ -129,7 +129,6 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// the new item.
     /// </summary>
     protected override void OnSetPropertiesFromItem() {
-      base.OnSetPropertiesFromItem();
 
       if (HasItem == true) {
         OnItemPropertyChanged(() => Item.Name);

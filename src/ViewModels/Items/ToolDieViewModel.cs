@@ -48,7 +48,6 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// Replays notices for name and group so bindings refresh when the item is replaced.
     /// </summary>
     protected override void OnSetPropertiesFromItem() {
-      base.OnSetPropertiesFromItem();
 
       if (HasItem == true) {
         OnItemPropertyChanged(() => Item.Name);

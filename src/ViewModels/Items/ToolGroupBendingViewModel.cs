@@ -53,7 +53,6 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// Replays a notice for each linked reference so bindings pick up the new item.
     /// </summary>
     protected override void OnSetPropertiesFromItem() {
-      base.OnSetPropertiesFromItem();
 
       if (HasItem == true) {
         OnItemPropertyChanged(() => Item.Sheet);

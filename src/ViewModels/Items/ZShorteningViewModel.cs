@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using Microsoft.Practices.Prism.Mvvm;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.BaseClasses;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Interfaces;
-using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.BaseClasses;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.BaseClasses;
 
 namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Items

@@ -38,7 +38,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             // In this situation we have to create the formulary after creation of the
             // new tool group, because the new tool group will be added to the repository's
             // context in this commit:
-            EventAggregator.GetEvent<AddItemEvent>().Publish(new AddFormularyEventArgs(Infrastructure.Constants.FormularyAssignment.ToolGroup));
+            EventAggregator.GetEvent<AddItemEvent>().Publish(new AddFormularyEventArgs(Infrastructure.Constants.FormularyAssignment.ToolGroupCombination));
          }
       }
 

@@ -24,7 +24,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 IEventAggregator eventAggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
                 // Publishes on the general show event with formulary-specific arguments, so one
                 // subscription serves all entries.
-                eventAggregator.GetEvent<ShowItemsEvent>().Publish(new ShowFormulariesEventArgs(Infrastructure.Constants.FormularyAssignment.ToolGroup));
+                eventAggregator.GetEvent<ShowItemsEvent>().Publish(new ShowFormulariesEventArgs(Infrastructure.Constants.FormularyAssignment.ToolGroupCombination));
             }
         }
 
@@ -35,7 +35,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 IEventAggregator eventAggregator = ServiceLocator.Current.GetInstance<IEventAggregator>();
                 // The add request also carries ToolGroup, so the new formulary is created with
                 // that assignment.
-                eventAggregator.GetEvent<AddItemEvent>().Publish(new AddFormularyEventArgs(Infrastructure.Constants.FormularyAssignment.ToolGroup));
+                eventAggregator.GetEvent<AddItemEvent>().Publish(new AddFormularyEventArgs(Infrastructure.Constants.FormularyAssignment.ToolGroupCombination));
             }
         }
     }

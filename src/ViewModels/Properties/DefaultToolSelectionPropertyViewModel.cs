@@ -138,11 +138,11 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
                 if (selectedSheet != null)
                 {
-                    var coatingDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.Coating);
-                    var foilTypeDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.FoilTyp);
-                    var rotationDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.Drehung);
+                    var coatingDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetCoating);
+                    var foilTypeDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetFoilType);
+                    var rotationDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetScratchFree);
 
-                    // Coating, foil type and rotation come from attribute definitions and are cast
+                    // Coating, foil type and scratch-free come from attribute definitions and are cast
                     // directly; a sheet whose attribute values are of another type throws here.
                     var toolGroupPairs = Repository.GetToolGroupPairs(
                          selectedSheet.Material.Name,
