@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Events;
 using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Interfaces;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.BaseClasses;
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Interfaces;
@@ -52,6 +53,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             formulariesContainer.AddChild(new NavigatorItemNodeViewModel(Localization.GetLocalizedMelradexMessage(60608, "für Maschinen"), new FormulariesMachineViewModel()));
             formulariesContainer.AddChild(new NavigatorItemNodeViewModel(Localization.GetLocalizedMelradexMessage(60609, "für Werkzeuge"),  new FormulariesToolGroupViewModel()));
             Items.Add(formulariesContainer);
+            var debugsContainer = new DebugsContainerViewModel("Debug");
+            debugsContainer.AddChild(new NavigatorItemNodeViewModel("DataGrid-Spaltentest", new DebugShowContentViewModel(DebugShowContent.ReportViewer)));
+            debugsContainer.AddChild(new NavigatorItemNodeViewModel("Persistenztest", new DebugShowContentViewModel(DebugShowContent.PersistenceTest)));
+            Items.Add(debugsContainer);
         }
     }
 }

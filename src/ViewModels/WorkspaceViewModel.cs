@@ -116,6 +116,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             eventAggregator.GetEvent<ShowItemsEvent>().Subscribe(OnShowItems);
             eventAggregator.GetEvent<FindEvent>().Subscribe(OnFind);
             eventAggregator.GetEvent<ReportEvent>().Subscribe(OnReport);
+            eventAggregator.GetEvent<DebugShowContentEvent>().Subscribe(OnDebugShowContent);
         }
 
         #endregion //constructor
@@ -1177,6 +1178,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 {
                     case DebugShowContent.ReportViewer:
                         contentViewModel = new DebugDataGridColumnViewModel();
+                        contentViewModel.Refresh();
                         break;
 
                     case DebugShowContent.PersistenceTest:
