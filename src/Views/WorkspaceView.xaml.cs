@@ -12,8 +12,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Views
         }
 
         /// <summary>
-        /// The NavigatorView declared in XAML uses its parameterless constructor, so it inherits
-        /// this view model as DataContext.
+        /// The NavigatorView declared in XAML uses its parameterless constructor; its DataContext is
+        /// bound to this view model's NavigatorContent.
         /// </summary>
         public WorkspaceView(WorkspaceViewModel viewModel)
             : this()
