@@ -313,10 +313,11 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleDataModel
                 Remove(owned);
             }
 
-            // Tool-related measurements are listed by their sheet's name, so they go with it.
-            foreach (var bending in entities.OfType<ToolGroupBending>().Where(bending => bending.Sheet == removed).ToList())
+            // A sheet needs its material, and tool-related measurements are listed by their
+            // sheet's name, so both go with what they need.
+            foreach (var dependent in entities.Where(other => (other as Sheet)?.Material == removed || (other as ToolGroupBending)?.Sheet == removed).ToList())
             {
-                Remove(bending);
+                Remove(dependent);
             }
 
             // A row is referenced only by its owner.

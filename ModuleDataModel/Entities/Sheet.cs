@@ -59,7 +59,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleDataModel.Entities
 
         protected override string[] CheckedProperties
         {
-            get { return new[] { nameof(Name), nameof(Thickness) }; }
+            get { return new[] { nameof(Name), nameof(Thickness), nameof(Material) }; }
         }
 
         /// <summary>
@@ -82,6 +82,11 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleDataModel.Entities
             if (propertyName == nameof(Thickness))
             {
                 return thickness > 0 ? string.Empty : "Die Blechdicke muss größer als 0 sein.";
+            }
+
+            if (propertyName == nameof(Material))
+            {
+                return material != null ? string.Empty : "Der Werkstoff muss festgelegt werden.";
             }
 
             return base.Check(propertyName);

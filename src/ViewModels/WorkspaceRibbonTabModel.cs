@@ -102,6 +102,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                 OnPropertyChanged(() => HasContent);
             }
+            else if (e.PropertyName.Equals(PropertySupport.ExtractPropertyName(() => WorkspaceViewModel.HasLastContent), StringComparison.Ordinal))
+            {
+                OnPropertyChanged(() => HasContentOrLastContent);
+            }
         }
     }
 }

@@ -140,10 +140,13 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleDataModel.Tests
         }
 
         [Fact]
-        public void Remove_TakesOwnedRowsAndSheetMeasurementsAlong_AndClearsReferencesToTheRemovedEntity()
+        public void Remove_TakesOwnedAndDependentEntitiesAlong_AndClearsReferencesToTheRemovedEntity()
         {
             var repository = NewRepository();
-            var sheet = Add(repository, repository.CreateSheet("S", 1.0));
+            var material = Add(repository, repository.CreateMaterial("A"));
+            var sheet = repository.CreateSheet("S", 1.0);
+            sheet.Material = material;
+            Add(repository, sheet);
             var machine = Add(repository, repository.CreateMachine("M"));
             var piston = Add(repository, repository.CreateToolPiston("P"));
             piston.ToolLists.Add(machine.ToolList);
@@ -154,7 +157,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleDataModel.Tests
             Action<IToolGroupBendingMeasurements> onDeleted = deleted.Add;
             eventAggregator.GetEvent<ItemDeletedEvent<IToolGroupBendingMeasurements>>().Subscribe(onDeleted);
 
-            repository.Remove(sheet);
+            repository.Remove(material);
+            Assert.Empty(repository.GetSheets());
             Assert.Empty(repository.GetToolGroupBendings());
             Assert.Equal(new[] { row }, deleted);
             repository.Remove(machine);
@@ -204,8 +208,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleDataModel.Tests
             var sheet = repository.CreateSheet("", 0.0);
             Assert.NotEmpty(sheet["Name"]);
             Assert.NotEmpty(sheet["Thickness"]);
+            Assert.Equal("Der Werkstoff muss festgelegt werden.", sheet["Material"]);
             sheet.Name = "S";
             sheet.Thickness = 1.0;
+            sheet.Material = repository.CreateMaterial("A");
             Assert.Equal("", sheet.Error);
 
             var formulary = repository.CreateFormulary();

@@ -350,7 +350,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 			//
 			//  Pre-order and reset the items.
 			//
-			var orderedItems = PreOrderItems(items);
+			var orderedItems = items != null ? PreOrderItems(items) : Enumerable.Empty<TEntity>();
 
 			// Items keep the order that PreOrderItems returns; AddItem later appends at the end
 			// without re-sorting.

@@ -230,11 +230,11 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         {
             base.OnEditEnabledChanged();
 
-            // These fields are only created when the command properties are first read, so this
-            // assumes the view has bound the commands before editing state changes.
-            this.showSheetCommand.RaiseCanExecuteChanged();
-            this.showToolPistonCommand.RaiseCanExecuteChanged();
-            this.showToolDieCommand.RaiseCanExecuteChanged();
+            // These fields are only created when the command properties are first read; a
+            // command not read yet has no binding to notify.
+            this.showSheetCommand?.RaiseCanExecuteChanged();
+            this.showToolPistonCommand?.RaiseCanExecuteChanged();
+            this.showToolDieCommand?.RaiseCanExecuteChanged();
         }
 
         /// <summary>

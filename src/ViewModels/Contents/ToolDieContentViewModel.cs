@@ -186,7 +186,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 ToolDieGroupViewModel.SetProperty(Item, PropertySupport.ExtractPropertyName(() => Item.ToolDieGroup));
                 ToolDieGroupViewModel.SetValuesSource(Repository.GetToolDieGroups(), toolDieGroup => toolDieGroup.Name, (toolDieGroup1, toolDieGroup2) => AlphaNumericComparer.Comparer(toolDieGroup1.Name, toolDieGroup2.Name));
 
-                OnItemPropertyChanged(() => DefaultToolPairsCollection);
+                OnPropertyChanged(() => DefaultToolPairsCollection);
             }
         }
 

@@ -33,7 +33,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                 if (this.forbiddenNames != null)
                 {
-                    if (this.forbiddenNames.Contains(this.Value))
+                    if (this.forbiddenNames.Contains(GetAutoCorrectedValue(this.Value, this.AutoCorrectionModes)))
                     {
                         result = false;
                         message = Localization.GetLocalizedMelradexMessage(60663, "Der Name ist bereits in der Datenbank vorhanden. Bitte vergeben Sie einen neuen Namen. ");

@@ -153,7 +153,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             this.SetPropertyValue(modifiedValue);
         }
 
-        private static string GetAutoCorrectedValue(string oldValue, StringAutoCorrectionModes autoCorrectionModes)
+        protected static string GetAutoCorrectedValue(string oldValue, StringAutoCorrectionModes autoCorrectionModes)
         {
             var result = oldValue;
             if (autoCorrectionModes.HasFlag(StringAutoCorrectionModes.RemoveLeadingAndTrailingWhitespaces))

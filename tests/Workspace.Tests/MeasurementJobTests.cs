@@ -1,0 +1,395 @@
+using System;
+using System.Data;
+using System.Linq;
+using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Constants;
+using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Events;
+using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.Interfaces;
+using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels;
+using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Contents;
+using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Items;
+using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Properties;
+using Xunit;
+
+namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
+{
+    /// <summary>
+    /// The measurement editors (J22-J27), the sheet picker (J28), the default tool pair (J29) and
+    /// the formulas (J30, J31), run as the bound views and the navigator run them.
+    /// </summary>
+    public class MeasurementJobTests : EditorTest
+    {
+        [Fact]
+        public void J22_ToolRelatedMeasurementsKeepTheirReferencesAndASecondSetForThemIsRefused()
+        {
+            Sheet("S2", 2, "Stahl");
+            Editor.Saved(Editor.Repository.CreateToolPistonGroup("OW"));
+            Editor.Saved(Editor.Repository.CreateToolDieGroup("UW"));
+
+            for (var set = 0; set < 2; set++)
+            {
+                var editor = Add<ToolGroupBendingContentViewModel>("Werkzeugbezogen");
+                Choose(editor.SheetViewModel, "S2");
+                Choose(editor.ToolPistonGroupViewModel, "OW");
+                Choose(editor.ToolDieGroupViewModel, "UW");
+                if (set == 0)
+                {
+                    Apply();
+                }
+            }
+
+            Assert.Contains("Für dieses Blech, diese Ober- und Unterwerkzeuggruppe sind bereits werkzeugbezogene Messwerte vorhanden.", Editor.Content.Error);
+            Assert.False(Editor.Workspace.ApplyCommand.CanExecute(null));
+            Editor.Repository.RecreateInMemory();
+            var saved = Assert.Single(Editor.Repository.GetToolGroupBendings());
+            Assert.Equal(new[] { "S2", "OW", "UW" }, new[] { saved.Sheet.Name, saved.ToolPistonGroup.Name, saved.ToolDieGroup.Name });
+        }
+
+        [Fact]
+        public void J23_AMeasurementAddedAndEditedInTheTableIsSaved()
+        {
+            var measurements = Show<IToolGroupBending, ToolGroupBendingContentViewModel>(ToolGroupBending()).Measurements;
+            Editor.Dialogs.Answer(90.0);
+            measurements.AddMeasurementCommand.Execute(null);
+            var row = (ToolGroupBendingMeasurementsViewModel)measurements.Items.Single();
+            Assert.Equal("90,00°", row.InclusiveAngle);
+            row.ProductionRadius = "2,5";
+            row.Shortening = "1,5";
+            Apply();
+
+            Editor.Repository.RecreateInMemory();
+            var saved = Editor.Repository.GetToolGroupBendings().Single().ToolGroupBendingMeasurements.Single();
+            Assert.Equal(new[] { 90, 2.5, 1.5 }, new[] { saved.InclusiveAngle, saved.ProductionRadius, saved.Shortening });
+        }
+
+        [Fact]
+        public void J23_AnAngleIsAddedOnceExceptTwoHemsAndARowIsRemovedOnlyWhenConfirmed()
+        {
+            var measurements = Show<IToolGroupBending, ToolGroupBendingContentViewModel>(ToolGroupBending()).Measurements;
+            Editor.Dialogs.Answer(90.0, 0.0, 90.0, 0.0, 0.0);
+            for (var input = 0; input < 5; input++)
+            {
+                measurements.AddMeasurementCommand.Execute(null);
+            }
+
+            Assert.Equal(new[] { "0,00°", "0,00°", "90,00°" }, measurements.Items.Select(row => ((ToolGroupBendingMeasurementsViewModel)row).InclusiveAngle));
+            Assert.Contains("Der eingegebene Öffnungswinkel '90,00°' ist schon vorhanden!", Editor.Dialogs.Messages);
+            Assert.Equal("Für Umschläge mit dem Öffnungswinkel 0° sind nur 2 Einträge erlaubt!", Editor.Dialogs.Messages.Last());
+
+            var ninety = measurements.Items.Last();
+            Editor.Dialogs.Answer(false, true);
+            measurements.RemoveSelectedMeasurementCommand.Execute(ninety);
+            Assert.Equal(3, measurements.Items.Count);
+            measurements.RemoveSelectedMeasurementCommand.Execute(ninety);
+            Assert.Equal("Soll die Zeile mit dem Öffnungswinkel '90,00°' wirklich gelöscht werden?", Editor.Dialogs.Messages.Last());
+            Assert.Equal(2, measurements.Items.Count);
+        }
+
+        [Fact]
+        public void J24_NewMachineRelatedMeasurementsSaveTheirShorteningTableAndASecondSetForTheSamePairIsRefused()
+        {
+            MachineBending();
+            Editor.Saved(Editor.Repository.CreateMachine("M2"));
+
+            var editor = Bound(Add<MachineBendingContentViewModel>("Maschinenbezogen"));
+            Choose(editor.SheetViewModel, "S2");
+            Choose(editor.MachineViewModel, "M2");
+            Editor.Dialogs.Answer(2.0, 90.0);
+            editor.ShorteningTable.AddShorteningRadiusCommand.Execute(null);
+            editor.ShorteningTable.AddShorteningAngleCommand.Execute(null);
+            Row(editor.ShorteningTable, "90,00°")["2,00 mm"] = "1,5";
+            Apply();
+
+            editor = Bound(Add<MachineBendingContentViewModel>("Maschinenbezogen"));
+            Choose(editor.SheetViewModel, "S2");
+            Choose(editor.MachineViewModel, "M1");
+            Assert.Contains("Für dieses Blech und diese Maschine sind bereits maschinenbezogene Messwerte vorhanden.", editor.Error);
+            Assert.False(Editor.Workspace.ApplyCommand.CanExecute(null));
+
+            Editor.Repository.RecreateInMemory();
+            Assert.Equal(2, Editor.Repository.GetMachineBendings().Count);
+            Assert.Equal(new[] { "90/2/1.5" }, Cells(Editor.Repository.GetMachineBendings().Single(set => set.Machine.Name == "M2")));
+        }
+
+        [Fact]
+        public void J25_TheShorteningTableTakesANewRadiusAngleAndCellsAndReplacesTheSavedCells()
+        {
+            var bending = MachineBending();
+            Editor.Saved(Editor.Repository.CreateMachineBendingShortening(bending, 90, 2, 1));
+            var table = ShowMachineBending(bending).ShorteningTable;
+            Assert.Equal("1,00 mm", Row(table, "90,00°")["2,00 mm"]);
+
+            Editor.Dialogs.Answer(3.0, 45.0);
+            table.AddShorteningRadiusCommand.Execute(null);
+            table.AddShorteningAngleCommand.Execute(null);
+            Row(table, "45,00°")["3,00 mm"] = "0,8";
+            Row(table, "90,00°")["2,00 mm"] = "1,5";
+            Assert.Equal("1,50 mm", Row(table, "90,00°")["2,00 mm"]);
+            Apply();
+
+            Editor.Repository.RecreateInMemory();
+            Assert.Equal(new[] { "45/3/0.8", "90/2/1.5" }, Cells(Editor.Repository.GetMachineBendings().Single()));
+        }
+
+        [Fact]
+        public void J25_ADuplicateRadiusOrAngleIsRefusedAndUnparsableCellTextIsDroppedOnSave()
+        {
+            var bending = MachineBending();
+            Editor.Saved(Editor.Repository.CreateMachineBendingShortening(bending, 90, 2, 1));
+            var editor = ShowMachineBending(bending);
+            Editor.Dialogs.Answer(2.0, 90.0);
+            editor.ShorteningTable.AddShorteningRadiusCommand.Execute(null);
+            editor.ShorteningTable.AddShorteningAngleCommand.Execute(null);
+            Assert.Contains("Der eingegebene Biegeradius '2,00 mm' ist schon vorhanden!", Editor.Dialogs.Messages);
+            Assert.Equal("Der eingegebene Öffnungswinkel '90,00°' ist schon vorhanden!", Editor.Dialogs.Messages.Last());
+            Assert.Equal(2, editor.ShorteningTable.ShorteningDataTable.Columns.Count);
+
+            Row(editor.ShorteningTable, "90,00°")["2,00 mm"] = "1,5 x";
+            Assert.False(editor.HasError);
+            Apply();
+            Assert.Equal("Geänderte Daten übernommen.", Editor.Workspace.StatusMessage);
+            Editor.Repository.RecreateInMemory();
+            Assert.Empty(Cells(Editor.Repository.GetMachineBendings().Single()));
+        }
+
+        [Fact]
+        public void J26_AnOffsetIsAddedOnceSavedAndRemovedWhenConfirmed()
+        {
+            var zShortenings = ShowMachineBending(MachineBending()).ZShortenings;
+            Editor.Dialogs.Answer(5.0, 5.0);
+            zShortenings.AddOffsetCommand.Execute(null);
+            ((ZShorteningViewModel)zShortenings.Items.Single()).Shortening = "0,4";
+            zShortenings.AddOffsetCommand.Execute(null);
+            Assert.Equal("Der eingegebene Versatz '5,00 mm' ist schon vorhanden!", Editor.Dialogs.Messages.Last());
+            Apply();
+
+            var reopened = ReopenedMachineBending();
+            var saved = Assert.Single(reopened.Item.MachineBendingZShortenings);
+            Assert.Equal(new[] { 5, 0.4 }, new[] { saved.Offset, saved.ZShortening });
+            zShortenings = reopened.ZShortenings;
+            Editor.Dialogs.Answer(true);
+            zShortenings.RemoveSelectedOffsetCommand.Execute(zShortenings.Items.Single());
+            Assert.Equal("Soll die Zeile mit dem Versatz '5,00 mm' wirklich gelöscht werden?", Editor.Dialogs.Messages.Last());
+            Apply();
+            Assert.Empty(ReopenedMachineBending().Item.MachineBendingZShortenings);
+        }
+
+        [Fact]
+        public void J27_AProductionRadiusAngleIsAddedOnceSavedAndRemovedWhenConfirmed()
+        {
+            var radii = ShowMachineBending(MachineBending()).ProductionRadii;
+            Editor.Dialogs.Answer(90.0, 90.0);
+            radii.AddProductionRadiusCommand.Execute(null);
+            ((ProductionRadiusViewModel)radii.Items.Single()).ProductionRadius = "1,2";
+            radii.AddProductionRadiusCommand.Execute(null);
+            Assert.Equal("Der eingegebene Öffnungswinkel '90,00°' ist schon vorhanden!", Editor.Dialogs.Messages.Last());
+            Apply();
+
+            var reopened = ReopenedMachineBending();
+            var saved = Assert.Single(reopened.Item.MachineBendingProductionRadii);
+            Assert.Equal(new[] { 90, 1.2 }, new[] { saved.InclusiveAngle, saved.ProductionRadius });
+            radii = reopened.ProductionRadii;
+            Editor.Dialogs.Answer(true);
+            radii.RemoveSelectedProductionRadiusCommand.Execute(radii.Items.Single());
+            Assert.Equal("Soll die Zeile mit dem Öffnungswinkel '90,00°' wirklich gelöscht werden?", Editor.Dialogs.Messages.Last());
+            Apply();
+            Assert.Empty(ReopenedMachineBending().Item.MachineBendingProductionRadii);
+        }
+
+        [Fact]
+        public void J28_TheSheetPickerNarrowsByMaterialAndThicknessAndSelectsASingleRemainingSheet()
+        {
+            Sheet("S2", 2, "Stahl");
+            Sheet("S3", 3, "Stahl");
+            Sheet("A2", 2, "Alu");
+            var editor = Add<ToolGroupBendingContentViewModel>("Werkzeugbezogen");
+            var picker = editor.SheetViewModel;
+            Assert.Equal(new[] { "Alu", "Stahl" }, picker.AllMaterials);
+            Assert.Equal(new[] { "2,00 mm", "3,00 mm" }, picker.AllThicknesses);
+
+            picker.IsFilterActive = true;
+            picker.MaterialFilter = "Stahl";
+            Assert.Equal(new[] { "S2", "S3" }, picker.ValuesSource.Select(choice => choice.Label));
+            Assert.Null(editor.Item.Sheet);
+            picker.ThicknessFilter = "3,00 mm";
+            Assert.Equal("S3", Assert.Single(picker.ValuesSource).Label);
+            Assert.Equal("S3", editor.Item.Sheet.Name);
+        }
+
+        [Fact]
+        public void J29_ANewDefaultToolPairOffersTheMeasuredToolsOfItsSheetAndASecondPairForTheSheetIsRefused()
+        {
+            MeasuredTools();
+            for (var pair = 0; pair < 2; pair++)
+            {
+                var editor = Add<DefaultToolPairContentViewModel>("Vorzugswerkzeuge");
+                Choose(editor.SheetSelectionViewModel, "S2");
+                if (pair == 0)
+                {
+                    Assert.Equal(new[] { "P1" }, editor.ToolPistonSelectionViewModel.ValuesSource.Select(choice => choice.Label));
+                    Choose(editor.ToolPistonSelectionViewModel, "P1");
+                    Choose(editor.ToolDieSelectionViewModel, "D1");
+                    Apply();
+                }
+            }
+
+            Assert.Contains("Für dieses Blech sind bereits Vorzugswerkzeuge vorhanden.", Editor.Content.Error);
+            Editor.Repository.RecreateInMemory();
+            var saved = Assert.Single(Editor.Repository.GetDefaultToolPairs());
+            Assert.Equal(new[] { "S2", "P1", "D1" }, new[] { saved.Sheet.Name, saved.ToolPiston.Name, saved.ToolDie.Name });
+        }
+
+        [Fact]
+        public void J29_AnUnmeasuredToolIsFlaggedAndEditModeCanBeToggledWhileThePairIsOpen()
+        {
+            var tools = MeasuredTools();
+            var pair = Editor.Saved(Editor.Repository.CreateDefaultToolPair(tools.Sheet, tools.Piston, tools.Die));
+            var editor = Show<IDefaultToolPair, DefaultToolPairContentViewModel>(pair);
+            Choose(editor.ToolPistonSelectionViewModel, "P2");
+            Assert.Contains("Für die Kombination aus diesem Blech, diesem Ober- und Unterwerkzeug existieren keine werkzeugbezogenen Messwerte.", editor.Error);
+
+            Editor.EditState.IsEditingEnabled = false;
+            Assert.Same(editor, Editor.Content);
+            Assert.True(editor.ShowSheetCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void J30_AMaterialFormulaIsStoredWithAPointAndShownWithTheCulturesComma()
+        {
+            Editor.Saved(Editor.Repository.CreateMaterial("Stahl"));
+            var editor = Add<FormularyContentViewModel>("für Werkstoffe");
+            editor.Material = editor.AllMaterials.Single();
+            editor.ShorteningFormula = "0,5*t";
+            Apply();
+
+            Assert.Equal("0,5*t", editor.ShorteningFormula);
+            Editor.Repository.RecreateInMemory();
+            var saved = Assert.Single(Editor.Repository.GetMaterialFormularies());
+            Assert.Equal(new[] { "Stahl", "0.5*t" }, new[] { saved.Material.Name, saved.Shortening });
+        }
+
+        [Fact]
+        public void J30_AFormularyNeedsTheReferencesOfItsAssignmentAndFormulasThatParse()
+        {
+            Editor.Saved(Editor.Repository.CreateMaterial("Stahl"));
+            Editor.Saved(Editor.Repository.CreateMachine("M1"));
+            Editor.Saved(Editor.Repository.CreateToolPistonGroup("OW"));
+            Editor.Saved(Editor.Repository.CreateToolDieGroup("UW"));
+            var editor = Add<FormularyContentViewModel>("für Maschinen");
+            Assert.Equal("Der Werkstoff muss festgelegt werden.", editor["Material"]);
+            editor.Material = editor.AllMaterials.Single();
+            Assert.Equal("Die Machine muss im festgelegt sein.", editor["Material"]);
+            editor.Machine = editor.AllMachines.Single();
+            Assert.Equal(new object[] { "", FormularyAssignment.Machine, "M1" }, new object[] { editor["Material"], editor.Item.Assignment, editor.Item.Machine.Name });
+
+            editor.Assignment = FormularyAssignment.ToolGroupCombination;
+            Assert.Equal("Es muss das Oberwerkzeug und Unterwerkzeug festgelegt sein.", editor["Material"]);
+            Assert.Null(editor.Machine);
+            editor.ToolPistonGroup = editor.AllToolPistonGroups.Single();
+            editor.ToolDieGroup = editor.AllToolDieGroups.Single();
+            Assert.Equal(new object[] { "", FormularyAssignment.ToolGroupCombination, null }, new object[] { editor["Material"], editor.Item.Assignment, editor.Item.Machine });
+
+            editor.KFactorFormula = "0,5*";
+            Assert.Equal("Die Formel ist an Position 5 fehlerhaft.", editor["KFactorFormula"]);
+            Assert.False(Editor.Workspace.ApplyCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void J31_TheFormularyTesterEvaluatesWithItsDefaultInputsAndAnInvalidFormulaOrInputBlocksTheTest()
+        {
+            var tester = new FormularyTesterViewModel();
+            tester.TestFormula = "(0,5*w+r*t+o)/3";
+            tester.FormularyTestCommand.Execute(null);
+            Assert.Equal("16,333333", tester.Result);
+
+            tester.TestFormula = "r+";
+            Assert.StartsWith("In der Formel des Formeltesters ist folgender Fehler aufgetreten: ", tester.StatusMessage);
+            Assert.False(tester.FormularyTestCommand.CanExecute(null));
+            tester.TestFormula = "r";
+            tester.Radius = "zwei";
+            Assert.Contains("Bitte geben Sie für den Radius einen korrekten Zahlenwert ein.", tester.StatusMessage);
+            Assert.False(tester.FormularyTestCommand.CanExecute(null));
+            tester.Radius = "2,5";
+            tester.FormularyTestCommand.Execute(null);
+            Assert.Equal(new[] { "", "2,5" }, new[] { tester.StatusMessage, tester.Result });
+        }
+
+        #region Helpers
+
+        private static TContent Add<TContent>(string navigatorLabel)
+        {
+            Editor.Navigate(navigatorLabel, add: true);
+            return Assert.IsType<TContent>(Editor.Content);
+        }
+
+        private static TContent Show<TItem, TContent>(TItem item) where TItem : class
+        {
+            Editor.Events.GetEvent<ShowItemEvent<TItem>>().Publish(item);
+            return Assert.IsType<TContent>(Editor.Content);
+        }
+
+        private static MachineBendingContentViewModel ShowMachineBending(IMachineBending bending) => Bound(Show<IMachineBending, MachineBendingContentViewModel>(bending));
+
+        /// <summary>
+        /// The view's shortening grid reads ShorteningDataTable at once (ItemsSource); that builds
+        /// the table the commands and Apply work on.
+        /// </summary>
+        private static MachineBendingContentViewModel Bound(MachineBendingContentViewModel editor)
+        {
+            Assert.NotNull(editor.ShorteningTable.ShorteningDataTable);
+            return editor;
+        }
+
+        private static MachineBendingContentViewModel ReopenedMachineBending()
+        {
+            Editor.Repository.RecreateInMemory();
+            return ShowMachineBending(Editor.Repository.GetMachineBendings().Single());
+        }
+
+        private static void Apply()
+        {
+            Assert.True(Editor.Workspace.ApplyCommand.CanExecute(null));
+            Editor.Workspace.ApplyCommand.Execute(null);
+        }
+
+        private static void Choose(SelectionPropertyViewModel selection, string label) => selection.Value = selection.ValuesSource.Single(choice => choice.Label == label);
+
+        private static DataRow Row(MachineBendingShorteningTableViewModel table, string angle) => table.ShorteningDataTable.Rows.Cast<DataRow>().Single(row => (string)row[0] == angle);
+
+        private static string[] Cells(IMachineBending bending) => bending.MachineBendingShortenings.Select(cell => FormattableString.Invariant($"{cell.InclusiveAngle}/{cell.Radius}/{cell.Shortening}")).OrderBy(cell => cell).ToArray();
+
+        private static ISheet Sheet(string name, double thickness, string materialName)
+        {
+            var sheet = Editor.Repository.CreateSheet(name, thickness);
+            sheet.Material = Editor.Repository.GetMaterials().SingleOrDefault(known => known.Name == materialName) ?? Editor.Saved(Editor.Repository.CreateMaterial(materialName));
+            return Editor.Saved(sheet);
+        }
+
+        /// <summary>Saved measurements of sheet "S2" (steel, 2 mm) with the groups "OW" and "UW".</summary>
+        private static IToolGroupBending ToolGroupBending()
+        {
+            var pistons = Editor.Saved(Editor.Repository.CreateToolPistonGroup("OW"));
+            var dies = Editor.Saved(Editor.Repository.CreateToolDieGroup("UW"));
+            return Editor.Saved(Editor.Repository.CreateToolGroupBending(Sheet("S2", 2, "Stahl"), pistons, dies));
+        }
+
+        /// <summary>Saved, empty measurements of sheet "S2" on machine "M1".</summary>
+        private static IMachineBending MachineBending() => Editor.Saved(Editor.Repository.CreateMachineBending(Sheet("S2", 2, "Stahl"), Editor.Saved(Editor.Repository.CreateMachine("M1"))));
+
+        /// <summary>
+        /// The upper tool "P1" and lower tool "D1" of the groups measured for "S2", and the upper
+        /// tool "P2" of no group.
+        /// </summary>
+        private static (ISheet Sheet, IToolPiston Piston, IToolDie Die) MeasuredTools()
+        {
+            var bending = ToolGroupBending();
+            var piston = Editor.Repository.CreateToolPiston("P1");
+            piston.ToolPistonGroup = bending.ToolPistonGroup;
+            var die = Editor.Repository.CreateToolDie("D1");
+            die.ToolDieGroup = bending.ToolDieGroup;
+            Editor.Saved(Editor.Repository.CreateToolPiston("P2"));
+            return (bending.Sheet, Editor.Saved(piston), Editor.Saved(die));
+        }
+
+        #endregion
+    }
+}
