@@ -10,8 +10,7 @@ namespace Microsoft.Practices.Prism.PubSubEvents
     public enum ThreadOption
     {
         PublisherThread,
-        UIThread,
-        BackgroundThread
+        UIThread
     }
 
     public class SubscriptionToken
@@ -69,10 +68,6 @@ namespace Microsoft.Practices.Prism.PubSubEvents
                     && SynchronizationContext.Current != context)
                 {
                     context.Post(_ => subscription.Invoke(payload), null);
-                }
-                else if (subscription.ThreadOption == ThreadOption.BackgroundThread)
-                {
-                    ThreadPool.QueueUserWorkItem(_ => subscription.Invoke(payload));
                 }
                 else
                 {
