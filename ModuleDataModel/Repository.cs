@@ -137,20 +137,11 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleDataModel
         }
 
         /// <summary>
-        /// The German name of a Coating or FoilType value; the names of a combination of flags are
-        /// joined.
+        /// The German name of a Coating or FoilType value.
         /// </summary>
         public string GetNameForBitmaskValue(Enum value)
         {
-            string name;
-            if (bitmaskNames.TryGetValue(value, out name))
-            {
-                return name;
-            }
-
-            return string.Join(", ", Enum.GetValues(value.GetType()).Cast<Enum>()
-                .Where(flag => Convert.ToInt64(flag) != 0 && value.HasFlag(flag))
-                .Select(flag => bitmaskNames.TryGetValue(flag, out name) ? name : flag.ToString()));
+            return bitmaskNames[value];
         }
 
         /// <summary>

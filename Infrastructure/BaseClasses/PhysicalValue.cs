@@ -35,7 +35,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.BaseClasses
 
         public double Value { get; set; }
 
-        public PhysicalUnit Unit { get; private set; }
+        private PhysicalUnit Unit { get; set; }
 
         /// <summary>
         /// The value in the system unit of its kind.

@@ -252,7 +252,6 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleDataModel.Tests
             coating.TrySetValue(null, sheet);
             Assert.Equal(Coating.CoatingNone, coating.GetValue(sheet));
             Assert.Single(repository.GetToolGroupPairs("Alu", 2.0, 1e-6, Coating.CoatingNone, FoilType.FoilTypeNone, false, UnitSystemType.Metric));
-            Assert.Equal("Verzinkt, Lackiert", repository.GetNameForBitmaskValue(Coating.Galvanized | Coating.Painted));
         }
 
         private static T Add<T>(IRepository repository, T entity) where T : ISheetMetalData
