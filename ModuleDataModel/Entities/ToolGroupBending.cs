@@ -60,6 +60,16 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleDataModel.Entities
             get { return measurements.Cast<Entity>(); }
         }
 
+        protected override string[] CheckedProperties
+        {
+            get { return new[] { nameof(Sheet) }; }
+        }
+
+        protected override string Check(string propertyName)
+        {
+            return propertyName == nameof(Sheet) && sheet == null ? "Das Blech muss festgelegt werden." : string.Empty;
+        }
+
         /// <summary>
         /// A deep copy: the measurements are copied for the copy, and none of them is added yet.
         /// </summary>

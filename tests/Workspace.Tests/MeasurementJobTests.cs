@@ -19,7 +19,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
     public class MeasurementJobTests : EditorTest
     {
         [Fact]
-        public void J22_ToolRelatedMeasurementsKeepTheirReferencesAndASecondSetForThemIsRefused()
+        public void J22_ToolRelatedMeasurementsNeedTheirSheetKeepTheirReferencesAndASecondSetForThemIsRefused()
         {
             Sheet("S2", 2, "Stahl");
             Editor.Saved(Editor.Repository.CreateToolPistonGroup("OW"));
@@ -28,7 +28,14 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
             for (var set = 0; set < 2; set++)
             {
                 var editor = Add<ToolGroupBendingContentViewModel>("Werkzeugbezogen");
+                if (set == 0)
+                {
+                    Assert.Equal("Das Blech muss festgelegt werden.", editor.SheetViewModel.Error);
+                    Assert.False(Editor.Workspace.ApplyCommand.CanExecute(null));
+                }
+
                 Choose(editor.SheetViewModel, "S2");
+                Assert.Equal(string.Empty, editor.SheetViewModel.Error);
                 Choose(editor.ToolPistonGroupViewModel, "OW");
                 Choose(editor.ToolDieGroupViewModel, "UW");
                 if (set == 0)
