@@ -41,6 +41,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
                 if (set == 0)
                 {
                     Apply();
+                    Editor.Navigate("Werkzeugbezogen");
+                    Assert.IsType<ItemsCollectionContentViewModel>(Editor.Content);
                 }
             }
 
