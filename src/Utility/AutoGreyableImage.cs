@@ -28,19 +28,24 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Utility
             {
                 if (!isEnabled)
                 {
-                    // Reloads the image from the Source URI, so Source must be set and come from a
-                    // URI.
-                    var bitmapImage = new BitmapImage(new Uri(imageControl.Source.ToString()));
-                    // The greyscale conversion drops transparency, so the original image is reused
-                    // as an opacity mask to keep the shape.
-                    imageControl.Source = new FormatConvertedBitmap(bitmapImage, PixelFormats.Gray32Float, null, 0);
-                    imageControl.OpacityMask = new ImageBrush(bitmapImage);
+                    // Only a bitmap source is greyed; an image without a source stays as it is.
+                    var bitmapImage = imageControl.Source as BitmapSource;
+                    if (bitmapImage != null)
+                    {
+                        // The greyscale conversion drops transparency, so the original image is
+                        // reused as an opacity mask to keep the shape.
+                        imageControl.Source = new FormatConvertedBitmap(bitmapImage, PixelFormats.Gray32Float, null, 0);
+                        imageControl.OpacityMask = new ImageBrush(bitmapImage);
+                    }
                 } 
                 else
                 {
-                    // Assumes Source is still the FormatConvertedBitmap set above, so enabling an
-                    // image that was never disabled throws.
-                    imageControl.Source = ((FormatConvertedBitmap)imageControl.Source).Source;
+                    // Only a source greyed above is restored; a source set while disabled stays.
+                    var greyedImage = imageControl.Source as FormatConvertedBitmap;
+                    if (greyedImage != null)
+                    {
+                        imageControl.Source = greyedImage.Source;
+                    }
                     imageControl.OpacityMask = null;
                 }
             }

@@ -86,7 +86,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Utility
         new Dictionary<Type, Tuple<string, string>>
             {
                 {typeof (MaterialsCollectionViewModel), new Tuple<string, string>("Materials_Large.png", "Materials_Small.png")},
-                {typeof (SheetsCollectionViewModel), new Tuple<string, string>("Sheets_Large.png", "Sheets_Large_Small.png")},
+                {typeof (SheetsCollectionViewModel), new Tuple<string, string>("Sheets_Large.png", "Sheets_Small.png")},
                 {typeof (ToolDiesCollectionViewModel), new Tuple<string, string>("ToolDies_Large.png", "ToolDies_Small.png")},
                 {typeof (ToolPistonsCollectionViewModel), new Tuple<string, string>("ToolPistons_Large.png", "ToolPistons_Small.png")},
                 {typeof (ToolDieGroupsCollectionViewModel), new Tuple<string, string>("ToolDieGroups_Large.png", "ToolDieGroups_Small.png")},

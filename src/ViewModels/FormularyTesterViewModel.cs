@@ -430,17 +430,15 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             }
 
             // The backing field is written directly, so Result change notification comes from the
-            // OnPropertyChanged call below. On failure the unrounded evaluator output is still
-            // shown.
-            result = newOutputValue.ToString(CurrentCultureInfo);
-            var formulaCaption = Localization.GetLocalizedMelradexMessage(60771, "Formel");
+            // OnPropertyChanged call below. On failure no result is shown, only the error.
+            result = success ? newOutputValue.ToString(CurrentCultureInfo) : string.Empty;
             if (success)
             {
                SetError(propertyName, NoError);
             }
             else
             {
-               SetError(propertyName, Localization.GetLocalizedMelradexMessage(60593, "Bei der Berechnung der {0} ist folgender Fehler aufgetreten: {1}", formulaCaption, errorMessage));
+               SetError(propertyName, errorMessage);
             }
 
             OnPropertyChanged(propertyName);

@@ -101,6 +101,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             else if (e.PropertyName.Equals(PropertySupport.ExtractPropertyName(() => WorkspaceViewModel.HasContent), StringComparison.Ordinal))
             {
                 OnPropertyChanged(() => HasContent);
+                OnPropertyChanged(() => HasContentOrLastContent);
             }
             else if (e.PropertyName.Equals(PropertySupport.ExtractPropertyName(() => WorkspaceViewModel.HasLastContent), StringComparison.Ordinal))
             {

@@ -56,18 +56,26 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         [Fact]
         public void J23_AMeasurementAddedAndEditedInTheTableIsSaved()
         {
-            var measurements = Show<IToolGroupBending, ToolGroupBendingContentViewModel>(ToolGroupBending()).Measurements;
-            Editor.Dialogs.Answer(90.0);
+            var bending = ToolGroupBending();
+            Editor.Saved(Editor.Repository.CreateToolGroupBendingMeasurements(bending, 45, 1.23456, 0.12345));
+            var measurements = Show<IToolGroupBending, ToolGroupBendingContentViewModel>(bending).Measurements;
+            Editor.Dialogs.Answer(90.0, 60.0);
             measurements.AddMeasurementCommand.Execute(null);
-            var row = (ToolGroupBendingMeasurementsViewModel)measurements.Items.Single();
-            Assert.Equal("90,00°", row.InclusiveAngle);
+            measurements.AddMeasurementCommand.Execute(null);
+            var rows = measurements.Items.Cast<ToolGroupBendingMeasurementsViewModel>().ToDictionary(added => added.InclusiveAngle);
+            var row = rows["90,00°"];
+            rows["60,00°"].Shortening = "kurz";
+            row.ProductionRadius = "zwei";
             row.ProductionRadius = "2,5";
+            Assert.False(Editor.Workspace.ApplyCommand.CanExecute(null));
+            rows["60,00°"].Shortening = "0,5";
             row.Shortening = "1,5";
             Apply();
 
             Editor.Repository.RecreateInMemory();
-            var saved = Editor.Repository.GetToolGroupBendings().Single().ToolGroupBendingMeasurements.Single();
-            Assert.Equal(new[] { 90, 2.5, 1.5 }, new[] { saved.InclusiveAngle, saved.ProductionRadius, saved.Shortening });
+            var saved = Editor.Repository.GetToolGroupBendings().Single().ToolGroupBendingMeasurements.OrderBy(measurement => measurement.InclusiveAngle).ToArray();
+            Assert.Equal(new[] { 45, 1.23456, 0.12345 }, new[] { saved[0].InclusiveAngle, saved[0].ProductionRadius, saved[0].Shortening });
+            Assert.Equal(new[] { 90, 2.5, 1.5 }, new[] { saved[2].InclusiveAngle, saved[2].ProductionRadius, saved[2].Shortening });
         }
 
         [Fact]
@@ -85,12 +93,20 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
             Assert.Equal("Für Umschläge mit dem Öffnungswinkel 0° sind nur 2 Einträge erlaubt!", Editor.Dialogs.Messages.Last());
 
             var ninety = measurements.Items.Last();
+            ((ToolGroupBendingMeasurementsViewModel)ninety).Shortening = "kurz";
             Editor.Dialogs.Answer(false, true);
             measurements.RemoveSelectedMeasurementCommand.Execute(ninety);
             Assert.Equal(3, measurements.Items.Count);
             measurements.RemoveSelectedMeasurementCommand.Execute(ninety);
             Assert.Equal("Soll die Zeile mit dem Öffnungswinkel '90,00°' wirklich gelöscht werden?", Editor.Dialogs.Messages.Last());
             Assert.Equal(2, measurements.Items.Count);
+            Assert.Equal(string.Empty, Editor.Content.Error);
+
+            ((ToolGroupBendingMeasurementsViewModel)measurements.Items.First()).Shortening = "kurz";
+            Editor.Dialogs.Answer(true);
+            Editor.Workspace.CancelCommand.Execute(null);
+            Assert.Empty(measurements.Items);
+            Assert.Equal(string.Empty, Editor.Content.Error);
         }
 
         [Fact]
@@ -210,10 +226,11 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
             Sheet("S2", 2, "Stahl");
             Sheet("S3", 3, "Stahl");
             Sheet("A2", 2, "Alu");
+            Editor.Saved(Editor.Repository.CreateSheet("Ohne Werkstoff", 4));
             var editor = Add<ToolGroupBendingContentViewModel>("Werkzeugbezogen");
             var picker = editor.SheetViewModel;
             Assert.Equal(new[] { "Alu", "Stahl" }, picker.AllMaterials);
-            Assert.Equal(new[] { "2,00 mm", "3,00 mm" }, picker.AllThicknesses);
+            Assert.Equal(new[] { "2,00 mm", "3,00 mm", "4,00 mm" }, picker.AllThicknesses);
 
             picker.IsFilterActive = true;
             picker.MaterialFilter = "Stahl";

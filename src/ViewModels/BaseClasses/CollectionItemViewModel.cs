@@ -50,6 +50,16 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     #endregion
 
 
+    /// <summary>
+    /// Showing depends on the item, so the show command is requeried whenever it is set.
+    /// </summary>
+    public override void SetItem(TEntity item)
+    {
+      base.SetItem(item);
+      showCommand.RaiseCanExecuteChanged();
+    }
+
+
     #region Command Functions
 
     /// <summary>

@@ -144,7 +144,9 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 			//
 			IsModified = false;
 			// IsModified is reset before HasError is worked out, so a freshly loaded collection
-			// that already holds errors is still marked modified.
+			// that already holds errors is still marked modified. The error of the old children
+			// is replaced by that of the loaded ones.
+			SetItemsError(String.Empty);
 			HasError = !String.IsNullOrEmpty(Error);
 		}
 
@@ -158,8 +160,9 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 			if (base.RemoveItem(item))
 			{
 				//
-				//  Update our IsModified and HasError states.
+				//  Update our IsModified and HasError states; the removed child's error goes.
 				//
+				SetItemsError(String.Empty);
 				HasError = !String.IsNullOrEmpty(Error);
 				// A removal always counts as a change, including the removal of an empty entry.
 				IsModified = true;
@@ -273,13 +276,33 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 				if (String.Equals(e.PropertyName, PropertySupport.ExtractPropertyName(() => itemViewModel.Error), StringComparison.Ordinal))
 				{
 					// All child errors are stored under the single Items key, so the latest child
-					// error replaces any earlier one, and an empty error from any child clears the
-					// entry for all.
-					DataErrorInfoBehavior.SetError(() => Items, itemViewModel.Error);
+					// error replaces any earlier one; an empty error keeps the error of another
+					// child that is still invalid.
+					SetItemsError(itemViewModel.Error);
 
 					OnPropertyChanged(() => HasError);
 				}
 			}
+		}
+
+		#endregion
+
+		#region Private Methods
+
+		/// <summary>
+		///     Sets the error of the Items key: the given error or, when it is empty, the error of
+		///     the first child that is still invalid.
+		/// </summary>
+		/// <param name="error">The error of the child that changed, or an empty text.</param>
+		private void SetItemsError(String error)
+		{
+			foreach (var viewModel in Items)
+			{
+				var editableViewModel = viewModel as EditableCollectionItemViewModel<TEntity>;
+				if (String.IsNullOrEmpty(error) && editableViewModel != null)
+					error = editableViewModel.Error;
+			}
+			DataErrorInfoBehavior.SetError(() => Items, error);
 		}
 
 		#endregion

@@ -308,13 +308,17 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 		/// <param name="item">The item that has been deleted.</param>
 		protected override void OnItemDeleted(TEntity item)
 		{
+			var isOwnItem = IsItem(item);
 			base.OnItemDeleted(item);
 
 			//
-			//  Reset the modified and error states once the item is deleted.
+			//  Reset the modified and error states once the own item is deleted.
 			//
-			IsModified = false;
-			HasError = !String.IsNullOrEmpty(Error);
+			if (isOwnItem)
+			{
+				IsModified = false;
+				HasError = !String.IsNullOrEmpty(Error);
+			}
 		}
 
 		#endregion

@@ -222,10 +222,17 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
     /// <summary>
     /// Changes to the item's Error property are ignored, so validation updates do not count as data
-    /// edits in derived classes.
+    /// edits in derived classes. An empty property name means that all properties changed, so all
+    /// are read again.
     /// </summary>
     protected virtual void OnItemPropertyChanged(object sender, PropertyChangedEventArgs args)
     {
+      if (string.IsNullOrEmpty(args.PropertyName))
+      {
+        OnSetPropertiesFromItem();
+        return;
+      }
+
       if (args.PropertyName.Equals(PropertySupport.ExtractPropertyName(() => Item.Error), System.StringComparison.Ordinal))
       {
         return;

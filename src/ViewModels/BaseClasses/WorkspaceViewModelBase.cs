@@ -357,6 +357,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             contentViewModel = null;
 
             OnPropertyChanged(() => ContentViewModel);
+            OnPropertyChanged(() => HasContent);
             OnPropertyChanged(() => Title);
          }
 
@@ -538,6 +539,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                if (!lastContentViewModel.HasContent)
                {
                   lastContentViewModel = null;
+                  OnLastContentViewModelChanged();
+                  OnPropertyChanged(() => HasLastContent);
                }
             }
          }
@@ -589,6 +592,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                lastContentViewModel.Clear();
                lastContentViewModel = null;
+               OnLastContentViewModelChanged();
+               OnPropertyChanged(() => HasLastContent);
             }
          }
 

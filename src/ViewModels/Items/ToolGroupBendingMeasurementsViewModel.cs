@@ -173,7 +173,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
       {
         var propertyName = PropertySupport.ExtractPropertyName(() => Item.InclusiveAngle);
         if(itemPropertyName.Equals(propertyName, StringComparison.Ordinal)) {
-          // The field is written directly, so the display text is not parsed back into the item.
+          // The fields are written directly, so the display text is not parsed back into the item.
           inclusiveAngle = PhysicalValue.ConvertFromSystemAngleToDisplayValue(Item.InclusiveAngle);
           DataErrorInfoBehavior.SetError(PropertySupport.ExtractPropertyName(() => InclusiveAngle), Item[propertyName]);
           OnPropertyChanged(() => InclusiveAngle);
@@ -183,7 +183,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
       {
         var propertyName = PropertySupport.ExtractPropertyName(() => Item.ProductionRadius);
         if(itemPropertyName.Equals(propertyName, StringComparison.Ordinal)) {
-          ProductionRadius = PhysicalValue.ConvertFromSystemLengthToDisplayValue(Item.ProductionRadius);
+          productionRadius = PhysicalValue.ConvertFromSystemLengthToDisplayValue(Item.ProductionRadius);
           DataErrorInfoBehavior.SetError(PropertySupport.ExtractPropertyName(() => ProductionRadius), Item[propertyName]);
           OnPropertyChanged(() => ProductionRadius);
         }
@@ -192,7 +192,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
       {
         var propertyName = PropertySupport.ExtractPropertyName(() => Item.Shortening);
         if(itemPropertyName.Equals(propertyName, StringComparison.Ordinal)) {
-          Shortening = PhysicalValue.ConvertFromSystemLengthToDisplayValue(Item.Shortening);
+          shortening = PhysicalValue.ConvertFromSystemLengthToDisplayValue(Item.Shortening);
           DataErrorInfoBehavior.SetError(PropertySupport.ExtractPropertyName(() => Shortening), Item[propertyName]);
           OnPropertyChanged(() => Shortening);
         }

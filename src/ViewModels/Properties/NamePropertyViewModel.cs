@@ -53,8 +53,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         }
 
         /// <summary>
-        /// Equality uses the current culture, but the hash uses ordinary string hashing, so names
-        /// that are equal only under culture rules may go undetected.
+        /// Equality and hash both use the current culture, so names that are equal under culture
+        /// rules are found.
         /// </summary>
         private class NameComparer : IEqualityComparer<string>
         {
@@ -66,7 +66,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
             public int GetHashCode(string name)
             {
-                return name.GetHashCode();
+                return System.StringComparer.CurrentCulture.GetHashCode(name);
             }
         }
     }

@@ -153,9 +153,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 if (success)
                 {
                     // The handler is taken off during the write so that the change this editor
-                    // makes does not come back and reload it.
+                    // makes does not come back and reload it. A value of another type is converted
+                    // by the property's converter first.
                     Parent.PropertyChanged -= OnItemPropertyChanged;
-                    Property.SetValue(Parent, value);
+                    Property.SetValue(Parent, value == null || Property.PropertyType.IsAssignableFrom(value.GetType()) ? value : Property.Converter.ConvertFrom(value));
                     Parent.PropertyChanged += OnItemPropertyChanged;
                 }
             }
@@ -187,11 +188,12 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         #region Event handlers
         
         /// <summary>
-        /// Matched with ordinal comparison, so only exact name changes reload the value.
+        /// Matched with ordinal comparison, so only exact name changes reload the value; an empty
+        /// name means that all properties changed.
         /// </summary>
         private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs args)
         {
-            if (args.PropertyName.Equals(Property.Name, StringComparison.Ordinal))
+            if (string.IsNullOrEmpty(args.PropertyName) || args.PropertyName.Equals(Property.Name, StringComparison.Ordinal))
             {
                 SetPropertyFromParentAndCheck();
             }
@@ -295,9 +297,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 // Value.
                 if (value != null)
                 {
-                    // Compares by reference on the boxed Value, so two equal boxed values count as
-                    // different.
-                    if (labeledValue == null || labeledValue.Value != value.Value)
+                    // Compares the values with Equals, so two equal boxed values count as the same.
+                    if (labeledValue == null || !Equals(labeledValue.Value, value.Value))
                     {
                         labeledValue = value;
                         string message;
@@ -373,9 +374,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         protected virtual LabeledValue GetConvertedPropertyValue()
         {
             var baseValue = GetPropertyValue<object>();
-            // Matched by reference, so a parent value that is equal but a different instance finds
-            // no entry and Value becomes null.
-            var pair = ValuesSource.FirstOrDefault(pairs => pairs.Value == baseValue);
+            // Matched with Equals, so a boxed value type finds its entry.
+            var pair = ValuesSource.FirstOrDefault(pairs => Equals(pairs.Value, baseValue));
             return pair;
         }
 

@@ -178,7 +178,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
             foreach (var sheet in this.allSheets)
             {
-                if (!materialList.Contains(sheet.Material))
+                // A sheet without a material adds no material entry.
+                if (sheet.Material != null && !materialList.Contains(sheet.Material))
                 {
                     materialList.Add(sheet.Material);
                 }
