@@ -71,7 +71,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J23_AnAngleIsAddedOnceExceptTwoHemsAndARowIsRemovedOnlyWhenConfirmed()
+        public void J23_AnAngleIsAddedOnceExceptTwoHemsAndARowIsRemovedOnlyWhenSelectedAndConfirmed()
         {
             var measurements = Show<IToolGroupBending, ToolGroupBendingContentViewModel>(ToolGroupBending()).Measurements;
             Editor.Dialogs.Answer(90.0, 0.0, 90.0, 0.0, 0.0);
@@ -84,6 +84,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
             Assert.Contains("Der eingegebene Öffnungswinkel '90,00°' ist schon vorhanden!", Editor.Dialogs.Messages);
             Assert.Equal("Für Umschläge mit dem Öffnungswinkel 0° sind nur 2 Einträge erlaubt!", Editor.Dialogs.Messages.Last());
 
+            Assert.False(measurements.RemoveSelectedMeasurementCommand.CanExecute(null));
             var ninety = measurements.Items.Last();
             Editor.Dialogs.Answer(false, true);
             measurements.RemoveSelectedMeasurementCommand.Execute(ninety);
@@ -130,17 +131,18 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
             Editor.Dialogs.Answer(3.0, 45.0);
             table.AddShorteningRadiusCommand.Execute(null);
             table.AddShorteningAngleCommand.Execute(null);
-            Row(table, "45,00°")["3,00 mm"] = "0,8";
+            Row(table, "45,00°")[0] = "30°";
+            Row(table, "30,00°")["3,00 mm"] = "0,8";
             Row(table, "90,00°")["2,00 mm"] = "1,5";
             Assert.Equal("1,50 mm", Row(table, "90,00°")["2,00 mm"]);
             Apply();
 
             Editor.Repository.RecreateInMemory();
-            Assert.Equal(new[] { "45/3/0.8", "90/2/1.5" }, Cells(Editor.Repository.GetMachineBendings().Single()));
+            Assert.Equal(new[] { "30/3/0.8", "90/2/1.5" }, Cells(Editor.Repository.GetMachineBendings().Single()));
         }
 
         [Fact]
-        public void J25_ADuplicateRadiusOrAngleIsRefusedAndUnparsableCellTextIsDroppedOnSave()
+        public void J25_DuplicatesAreRefusedOrSortedWhenEditedUnparsableCellTextIsDroppedAndRemovingNeedsARowAndEditing()
         {
             var bending = MachineBending();
             Editor.Saved(Editor.Repository.CreateMachineBendingShortening(bending, 90, 2, 1));
@@ -158,10 +160,26 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
             Assert.Equal("Geänderte Daten übernommen.", Editor.Workspace.StatusMessage);
             Editor.Repository.RecreateInMemory();
             Assert.Empty(Cells(Editor.Repository.GetMachineBendings().Single()));
+
+            var table = ShowMachineBending(Editor.Repository.GetMachineBendings().Single()).ShorteningTable;
+            Editor.Dialogs.Answer(90.0, 45.0, 30.0);
+            table.AddShorteningAngleCommand.Execute(null);
+            table.AddShorteningAngleCommand.Execute(null);
+            Row(table, "45,00°")[0] = "90°";
+            table.AddShorteningAngleCommand.Execute(null);
+            Assert.Equal(new[] { "30,00°", "90,00°", "90,00°" }, table.ShorteningDataTable.Rows.Cast<DataRow>().Select(row => row[0]));
+            Assert.False(table.RemoveSelectedShorteningAngleCommand.CanExecute(null));
+            var raised = 0;
+            EventHandler handler = (sender, args) => raised++;
+            table.RemoveSelectedShorteningAngleCommand.CanExecuteChanged += handler;
+            table.RemoveSelectedShorteningRadiusCommand.CanExecuteChanged += handler;
+            Editor.EditState.IsEditingEnabled = false;
+            Assert.Equal(2, raised);
+            GC.KeepAlive(handler);
         }
 
         [Fact]
-        public void J26_AnOffsetIsAddedOnceSavedAndRemovedWhenConfirmed()
+        public void J26_AnOffsetIsAddedOnceSavedSortedWhenEditedToADuplicateAndRemovedForARowWhileEditing()
         {
             var zShortenings = ShowMachineBending(MachineBending()).ZShortenings;
             Editor.Dialogs.Answer(5.0, 5.0);
@@ -179,11 +197,27 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
             zShortenings.RemoveSelectedOffsetCommand.Execute(zShortenings.Items.Single());
             Assert.Equal("Soll die Zeile mit dem Versatz '5,00 mm' wirklich gelöscht werden?", Editor.Dialogs.Messages.Last());
             Apply();
-            Assert.Empty(ReopenedMachineBending().Item.MachineBendingZShortenings);
+            reopened = ReopenedMachineBending();
+            Assert.Empty(reopened.Item.MachineBendingZShortenings);
+
+            zShortenings = reopened.ZShortenings;
+            Editor.Dialogs.Answer(2.0, 3.0, 4.0);
+            zShortenings.AddOffsetCommand.Execute(null);
+            zShortenings.AddOffsetCommand.Execute(null);
+            ((ZShorteningViewModel)zShortenings.Items.Last()).Offset = "2";
+            zShortenings.AddOffsetCommand.Execute(null);
+            Assert.Equal(new[] { "2,00 mm", "2,00 mm", "4,00 mm" }, zShortenings.Items.Select(row => ((ZShorteningViewModel)row).Offset));
+            Assert.False(zShortenings.RemoveSelectedOffsetCommand.CanExecute(null));
+            var raised = 0;
+            EventHandler handler = (sender, args) => raised++;
+            zShortenings.RemoveSelectedOffsetCommand.CanExecuteChanged += handler;
+            Editor.EditState.IsEditingEnabled = false;
+            Assert.Equal(1, raised);
+            GC.KeepAlive(handler);
         }
 
         [Fact]
-        public void J27_AProductionRadiusAngleIsAddedOnceSavedAndRemovedWhenConfirmed()
+        public void J27_AProductionRadiusAngleIsAddedOnceSavedRemovedForARowWhenConfirmedAndSortedWhenEdited()
         {
             var radii = ShowMachineBending(MachineBending()).ProductionRadii;
             Editor.Dialogs.Answer(90.0, 90.0);
@@ -201,7 +235,17 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
             radii.RemoveSelectedProductionRadiusCommand.Execute(radii.Items.Single());
             Assert.Equal("Soll die Zeile mit dem Öffnungswinkel '90,00°' wirklich gelöscht werden?", Editor.Dialogs.Messages.Last());
             Apply();
-            Assert.Empty(ReopenedMachineBending().Item.MachineBendingProductionRadii);
+            reopened = ReopenedMachineBending();
+            Assert.Empty(reopened.Item.MachineBendingProductionRadii);
+
+            radii = reopened.ProductionRadii;
+            Assert.False(radii.RemoveSelectedProductionRadiusCommand.CanExecute(null));
+            Editor.Dialogs.Answer(30.0, 45.0, 90.0);
+            radii.AddProductionRadiusCommand.Execute(null);
+            radii.AddProductionRadiusCommand.Execute(null);
+            ((ProductionRadiusViewModel)radii.Items.Last()).InclusiveAngle = "30";
+            radii.AddProductionRadiusCommand.Execute(null);
+            Assert.Equal(new[] { "30,00°", "30,00°", "90,00°" }, radii.Items.Select(row => ((ProductionRadiusViewModel)row).InclusiveAngle));
         }
 
         [Fact]

@@ -5,6 +5,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
    using System.ComponentModel;
    using System.Linq.Expressions;
    using System.Collections.Generic;
+   using System.Linq;
    using System.Windows.Input;
     using Microsoft.Practices.ServiceLocation;
     using Microsoft.Practices.Prism.Commands;
@@ -237,14 +238,13 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         public void Refresh()
         {
+            // The table is rebuilt from the Parent; without one there is nothing to rebuild.
             if (Parent != null)
             {
                 IsModified = false;
                 HasError   = !string.IsNullOrEmpty(Error);
+                CreateShorteningDataTable();
             }
-            // The table is rebuilt even without a Parent, so Refresh must only be called after
-            // Parent is set.
-            CreateShorteningDataTable();
         }
 
         #endregion
@@ -419,9 +419,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         private void ShorteningDataTable_ColumnChanging(object sender, DataColumnChangeEventArgs e)
         {
-         // A parsable proposal is normalized to display format; the Angle column is formatted as
-         // an angle, every other column as a length. Unparsable text is kept as entered.
-         if (PhysicalValue.TryParse<double>((string)e.ProposedValue, PhysicalUnit.SystemLengthUnit, out var shortening))
+         // A parsable proposal is normalized to display format; the Angle column is parsed and
+         // formatted as an angle, every other column as a length. Unparsable text is kept as
+         // entered.
+         if (PhysicalValue.TryParse<double>((string)e.ProposedValue, e.Column.Caption.Equals("Angle") ? PhysicalUnit.SystemAngleUnit : PhysicalUnit.SystemLengthUnit, out var shortening))
          {
             string displayValue = PhysicalValue.ConvertFromSystemLengthToDisplayValue(shortening);
             if (e.ProposedValue.Equals(displayValue) == false)
@@ -433,31 +434,31 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
       }
 
       /*> Hier wird die DataTable anhand der Winkelbezogenen Zeilen sortiert. Es werden 2 Schritte durchgeführt:
-        - Erstellen eines temporären List<> von Zeilen, welche dem ParseDatenformat entsprechen.
+        - Erstellen eines temporären List<> von Zeilen mit ihrem geparsten Winkel (nicht lesbar: 0).
         - Erstellen des neuen RowArrays
       */
       private void SortShorteningTableRows()
       {
-         // Rows are keyed by their parsed angle; rows whose angle does not parse are left out of
-         // the dictionary, and two rows with the same parsed angle would throw on Add.
-         Dictionary<double, object[]> rowDictionary = new Dictionary<double, object[]>();
+         // Rows are keyed by their parsed angle; a row whose angle does not parse counts as 0, and
+         // rows with the same key keep their order among themselves.
+         List<KeyValuePair<double, object[]>> rowList = new List<KeyValuePair<double, object[]>>();
          double result;
          foreach (DataRow row in shorteningDataTable.Rows)
          {
-            if (PhysicalValue.TryParse<double>((string)row[0], PhysicalUnit.SystemAngleUnit, out result) == true)
+            if (PhysicalValue.TryParse<double>((string)row[0], PhysicalUnit.SystemAngleUnit, out result) == false)
             {
-               rowDictionary.Add(result, row.ItemArray);
+               result = 0;
             }
+            rowList.Add(new KeyValuePair<double, object[]>(result, row.ItemArray));
          }
          
-         List<double> angleList = new List<double>(rowDictionary.Keys);
-         angleList.Sort();
+         List<KeyValuePair<double, object[]>> angleList = rowList.OrderBy(pair => pair.Key).ToList();
          shorteningDataTable.ColumnChanging -= shorteningDataTableColumnChangingHandler;
          // Rows are not moved; their cell values are rewritten in ascending angle order into the
          // first rows of the table.
          for (int i = 0; i < angleList.Count; ++i)
          {
-            shorteningDataTable.Rows[i].ItemArray = rowDictionary[angleList[i]];
+            shorteningDataTable.Rows[i].ItemArray = angleList[i].Value;
             
          }
          shorteningDataTable.ColumnChanging += shorteningDataTableColumnChangingHandler;
@@ -489,7 +490,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         private bool CanRemoveSelectedShorteningAngleAction(DataRowView row)
         {
-            return IsEditingEnabled;
+            return row != null && IsEditingEnabled;
         }
 
         private void RemoveSelectedShorteningAngleAction(DataRowView row)
@@ -508,7 +509,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         private bool CanRemoveSelectedShorteningRadiusAction(string columnHeader)
         {
-            return IsEditingEnabled;
+            return columnHeader != null && IsEditingEnabled;
         }
 
         private void RemoveSelectedShorteningRadiusAction(string columnHeader)
@@ -603,9 +604,11 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
       protected override void OnEditEnabledChanged()
       {
          base.OnEditEnabledChanged();
-         // Only the add commands are re-evaluated here; the remove commands are not refreshed.
+         // All four commands read IsEditingEnabled in their CanExecute.
          addShorteningAngleCommand.RaiseCanExecuteChanged();
          addShorteningRadiusCommand.RaiseCanExecuteChanged();
+         removeSelectedShorteningAngleCommand.RaiseCanExecuteChanged();
+         removeSelectedShorteningRadiusCommand.RaiseCanExecuteChanged();
       }
 
       /// <summary>

@@ -150,11 +150,12 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         /// <summary>
         /// Both commands need an interaction provider, since they prompt the user, and editing must
-        /// be enabled. Without the provider, as in design mode, they stay disabled.
+        /// be enabled. Without the provider, as in design mode, they stay disabled. Removing also
+        /// needs a selected row.
         /// </summary>
         private bool CanRemoveSelectedMeasurementAction(ToolGroupBendingMeasurementsViewModel viewModel)
         {
-            return RequestProvider != null && IsEditingEnabled;
+            return viewModel != null && RequestProvider != null && IsEditingEnabled;
         }
 
         private void RemoveSelectedMeasurementAction(ToolGroupBendingMeasurementsViewModel viewModel)

@@ -9,6 +9,7 @@ using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Bas
 using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Items;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Input;
 
 namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Contents
@@ -184,32 +185,30 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         /// </summary>
         private void Sort()
         {
-            // Keys are the parsed opening angles, so each angle may appear only once; a second
-            // item with the same parsed angle makes Add throw an ArgumentException.
-            var dictionary = new Dictionary<double, ProductionRadiusViewModel>();
+            // Keys are the parsed opening angles; items with the same parsed angle keep their
+            // order among themselves.
+            var keyedItems = new List<KeyValuePair<double, ProductionRadiusViewModel>>();
 
             foreach (ProductionRadiusViewModel viewModel in this.Items)
             {
                 double output;
                 if (PhysicalValue.TryParse(viewModel.InclusiveAngle, PhysicalUnit.SystemAngleUnit, out output) == false)
                 {
-                    // An angle that cannot be parsed sorts as 0, ahead of every valid angle, and
-                    // two unparsable rows collide on the same key.
+                    // An angle that cannot be parsed sorts as 0, ahead of every valid angle.
                     output = 0d;
                 }
-                // Duplicate display strings are blocked in TryAddProductionRadius, but two strings
-                // that parse to the same double would still fail here.
-                dictionary.Add(output, viewModel);
+                // Duplicate display strings are blocked in TryAddProductionRadius, but an edited
+                // angle may still parse to the same double as another row.
+                keyedItems.Add(new KeyValuePair<double, ProductionRadiusViewModel>(output, viewModel));
             }
 
-            var list = new List<double>(dictionary.Keys);
-            list.Sort();
+            var list = keyedItems.OrderBy(pair => pair.Key).ToList();
 
             for (int i = 0; i < list.Count; i++)
 			{
                 // Moving the i-th smallest item to index i leaves items 0..i-1 already in place,
                 // so one pass sorts ascending; for angles 90, 30, 60 the moves give 30, 60, 90.
-                this.Items.Move(this.Items.IndexOf(dictionary[list[i]]), i);
+                this.Items.Move(this.Items.IndexOf(list[i].Value), i);
 		    }
         }
         #endregion
@@ -223,8 +222,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         private bool CanRemoveSelectedProductionRadiusAction(ProductionRadiusViewModel viewModel)
         {
             // Unlike adding, removing does not check RequestProvider, and the action below calls
-            // it directly.
-            return this.IsEditingEnabled;
+            // it directly. It needs a selected row, whose angle the action reads.
+            return viewModel != null && this.IsEditingEnabled;
         }
         /// <summary>
         /// Entfernt das in den ViewModels ausgewählte Fertigungsradius.

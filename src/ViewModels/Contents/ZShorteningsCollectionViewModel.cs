@@ -2,6 +2,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 {
   using System;
   using System.Collections.Generic;
+  using System.Linq;
   using Microsoft.Practices.Prism.Commands;
   using Microsoft.Practices.ServiceLocation;
   using Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.BaseClasses;
@@ -183,9 +184,9 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     {
       base.OnEditEnabledChanged();
 
-      // Only the add command is refreshed here; the remove command's CanExecute also reads
-      // IsEditingEnabled but is not re-raised.
+      // Both commands read IsEditingEnabled in their CanExecute.
       this.addOffsetCommand.RaiseCanExecuteChanged();
+      this.removeSelectedOffsetCommand.RaiseCanExecuteChanged();
     }
 
     /// <summary>
@@ -193,10 +194,9 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// </summary>
     private void Sort()
     {
-      // Keys are parsed offsets; an offset that fails to parse counts as 0. Dictionary.Add throws
-      // if two rows resolve to the same value, e.g. two unparsable rows, or an unparsable row next
-      // to one that parses to 0.
-      Dictionary<double, Items.ZShorteningViewModel> list = new Dictionary<double, Items.ZShorteningViewModel>();
+      // Keys are parsed offsets; an offset that fails to parse counts as 0. Rows with the same
+      // key, e.g. two unparsable rows, keep their order among themselves.
+      List<KeyValuePair<double, Items.ZShorteningViewModel>> list = new List<KeyValuePair<double, Items.ZShorteningViewModel>>();
       foreach (Items.ZShorteningViewModel item in this.Items)
       {
         double doubleValue;
@@ -205,17 +205,16 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
           doubleValue = 0;
         }
 
-        list.Add(doubleValue, item);
+        list.Add(new KeyValuePair<double, Items.ZShorteningViewModel>(doubleValue, item));
       }
 
-      List<double> list1 = new List<double>(list.Keys);
-      list1.Sort();
+      List<KeyValuePair<double, Items.ZShorteningViewModel>> list1 = list.OrderBy(pair => pair.Key).ToList();
 
       // Each sorted key is moved into its final slot in ascending order, so after step i the first
       // i+1 rows are in order. Offsets 5, 2, 9 become 2, 5, 9 after at most three moves.
       for (int index = 0; index < list1.Count; index++)
       {
-        this.Items.Move(this.Items.IndexOf(list[list1[index]]), index);
+        this.Items.Move(this.Items.IndexOf(list1[index].Value), index);
       }
     }
 
@@ -228,8 +227,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// <returns>Liefert <c>true</c>, wenn der Versatz entfernt werden kann ansonsten <c>false</c>.</returns>
     private bool CanRemoveSelectedProductionRadiusAction(Items.ZShorteningViewModel viewModel)
     {
-      // Removal depends only on the edit lock, not on the row passed in.
-      return this.IsEditingEnabled;
+      // Removal needs a selected row, whose offset the action reads, and editing enabled.
+      return viewModel != null && this.IsEditingEnabled;
     }
 
     /// <summary>
