@@ -90,6 +90,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
             Assert.Equal("S235-15", editor.NameViewModel.Value);
             editor.ThicknessViewModel.Value = "2,5 mm";
             editor.MaterialViewModel.Value = editor.MaterialViewModel.ValuesSource.Single(material => material.Label == "Alu");
+            Assert.Equal(new[] { "Alu 1" }, Names(editor.SheetsCollection.Items));
             Execute(editor.GenerateSheetNameCommand);
             Assert.Equal("Alu-25", editor.NameViewModel.Value);
             Apply();

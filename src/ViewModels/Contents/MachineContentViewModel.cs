@@ -530,10 +530,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             // notifications from NameViewModel, such as validation state, are ignored.
             var namePropertyName = PropertySupport.ExtractPropertyName(() => this.NameViewModel.Value);
             if (string.Equals(e.PropertyName, namePropertyName, System.StringComparison.Ordinal) &&
-                this.HasItem)
+                this.HasItem && this.Item.ToolList != null)
             {
-                // The tool list name is always the localized prefix followed by the machine name,
-                // so it follows every rename of the machine.
+                // The tool list name, where the machine has one (the filters allow none), is always
+                // the localized prefix followed by the machine name, so it follows every rename.
                 this.Item.ToolList.Name = string.Format("{0}{1}", Localization.GetLocalizedMelradexMessage(60528, "Werkzeugliste von "), this.Item.Name);
             }
         }

@@ -75,6 +75,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
       usedBySheets.Clear();
 
       base.Clear();
+      addSheetCommand.RaiseCanExecuteChanged();
       NameViewModel.Clear();
       IsDefaultMaterialViewModel.Clear();
       CadMaterialsViewModel.Clear();
@@ -126,8 +127,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         IsDefaultMaterialViewModel.SetProperty(Item, PropertySupport.ExtractPropertyName(() => Item.IsDefaultMaterial));
         CadMaterialsViewModel.SetProperty(Item, PropertySupport.ExtractPropertyName(() => Item.CadMaterialNames));
 
-        // The sheet filter depends on Item, so the list is refreshed after the item changes.
+        // The sheet filter and the add-sheet command depend on Item, so both are refreshed after
+        // the item changes.
         usedBySheets.Refresh();
+        addSheetCommand.RaiseCanExecuteChanged();
       }
     }
 

@@ -398,12 +398,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 showMaterialCommand.RaiseCanExecuteChanged();
                 generateSheetNameCommand.RaiseCanExecuteChanged();
 
-                // The related-sheets list is refiltered right away only for new sheets. For an
-                // existing sheet the list is rebuilt by the refresh in OnSetPropertiesFromItem.
-                if (IsNew)
-                {
-                    sheetsCollectionViewModel.UpdateFilteredItems();
-                }
+                // The related-sheets list filters on the material, so it is refiltered right away.
+                sheetsCollectionViewModel.UpdateFilteredItems();
 
                 return;
             }
