@@ -342,6 +342,11 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             if (this.attributes != null)
             {
                 this.attributes.CollectionChanged -= this.attributesCollectionChangedHandler;
+                foreach (var attributeData in this.attributes)
+                {
+                    attributeData.PropertyChanged -= this.attributesChangedHandler;
+                    attributeData.AttributeDefinition.PropertyChanged -= this.attributesChangedHandler;
+                }
                 this.attributes.Clear();
                 this.attributes = null;
             }

@@ -142,7 +142,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                         // An empty formula is never parsed and leaves calcResult empty, so an
                         // empty formula shows no error.
                         if (!string.IsNullOrEmpty(shorteningFormula))
-                            ServiceLocator.Current.GetInstance<IFormularyEvalulator>().TryParse(shorteningFormula, out calcResult);
+                            ServiceLocator.Current.GetInstance<IFormularyEvalulator>().TryParse(ConvertToSystemFormulary(shorteningFormula), out calcResult);
                         // An empty result from TryParse means the formula parsed. Any other text
                         // is the parser's message, wrapped with this formula's display name.
                         if (string.IsNullOrEmpty(calcResult))
@@ -188,7 +188,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                         string calcResult = string.Empty;
                         string propDisplayName = Localization.GetLocalizedMelradexMessage(60625, "Z-Verkürzungsformel");
                         if (!string.IsNullOrEmpty(zshorteningFormula))
-                            ServiceLocator.Current.GetInstance<IFormularyEvalulator>().TryParse(zshorteningFormula, out calcResult);
+                            ServiceLocator.Current.GetInstance<IFormularyEvalulator>().TryParse(ConvertToSystemFormulary(zshorteningFormula), out calcResult);
                         if (string.IsNullOrEmpty(calcResult))
                         { 
                             DataErrorInfoBehavior.SetError(propName, string.Empty); 
@@ -231,7 +231,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                         string calcResult = string.Empty;
                         string propDisplayName = Localization.GetLocalizedMelradexMessage(60626, "K-Faktorformel");
                         if (!string.IsNullOrEmpty(kfactorFormula))
-                            ServiceLocator.Current.GetInstance<IFormularyEvalulator>().TryParse(kfactorFormula, out calcResult);
+                            ServiceLocator.Current.GetInstance<IFormularyEvalulator>().TryParse(ConvertToSystemFormulary(kfactorFormula), out calcResult);
                         if (string.IsNullOrEmpty(calcResult))
                         { 
                             DataErrorInfoBehavior.SetError(propName, string.Empty); 
@@ -273,7 +273,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                         string calcResult = string.Empty;
                         string propDisplayName = Localization.GetLocalizedMelradexMessage(60627, "Fertigungsradiusformel");
                         if (!string.IsNullOrEmpty(productionRadiusFormula))
-                            ServiceLocator.Current.GetInstance<IFormularyEvalulator>().TryParse(productionRadiusFormula, out calcResult);
+                            ServiceLocator.Current.GetInstance<IFormularyEvalulator>().TryParse(ConvertToSystemFormulary(productionRadiusFormula), out calcResult);
                         if (string.IsNullOrEmpty(calcResult))
                         { 
                             DataErrorInfoBehavior.SetError(propName, string.Empty); 

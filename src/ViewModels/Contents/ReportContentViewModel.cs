@@ -50,19 +50,19 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         {
             get
             {
-                string reportText = "";
+                string reportText = null;
 
                 foreach (string row in ReportList)
                 {
                     // Puts a line break only between rows, not before the first; rows "a","b" give
-                    // "a" + NewLine + "b".
-                    if (String.IsNullOrEmpty(reportText))
+                    // "a" + NewLine + "b", and an empty first row still gets its line.
+                    if (reportText == null)
                         reportText += row;
                     else
                         reportText += Environment.NewLine + row;
                 }
 
-                return reportText;
+                return reportText ?? "";
             }
         }
 
