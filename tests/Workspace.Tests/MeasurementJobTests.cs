@@ -79,7 +79,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J23_AnAngleIsAddedOnceExceptTwoHemsAndARowIsRemovedOnlyWhenSelectedAndConfirmed()
+        public void J23_AnAngleIsAddedOnceExceptTwoHemsAndARowIsRemovedOnlyWhenSelectedAndConfirmedAndTakesItsErrorAlong()
         {
             var measurements = Show<IToolGroupBending, ToolGroupBendingContentViewModel>(ToolGroupBending()).Measurements;
             Editor.Dialogs.Answer(90.0, 0.0, 90.0, 0.0, 0.0);
