@@ -14,7 +14,7 @@ using Xunit;
 namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
 {
     /// <summary>
-    /// The item editors (jobs J12 to J21, J37): materials, sheets and their attributes, machines and
+    /// The item editors: materials, sheets and their attributes, machines and
     /// their tool lists, tools and tool groups, and the items added from them.
     /// </summary>
     public class EditorJobTests : EditorTest
@@ -24,7 +24,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         private static IRepository Repository => Editor.Repository;
 
         [Fact]
-        public void J12_MaterialEditorSavesNameCadNamesAndDefaultFlagAndListsItsSheets()
+        public void MaterialEditorSavesNameCadNamesAndDefaultFlagAndListsItsSheets()
         {
             var steel = Editor.Saved(Repository.CreateMaterial("Stahl"));
             SavedSheet("S1", 1, steel);
@@ -45,7 +45,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J12_NameCheckRefusesBlankAndDuplicateNamesAlsoWithSpacesAroundAndTrimsGoodOnes()
+        public void NameCheckRefusesBlankAndDuplicateNamesAlsoWithSpacesAroundAndTrimsGoodOnes()
         {
             Editor.Saved(Repository.CreateMaterial("Alu"));
             var editor = Open<IMaterial, MaterialContentViewModel>(Editor.Saved(Repository.CreateMaterial("Stahl")));
@@ -65,7 +65,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J13_SheetAddedForAMaterialIsPresetToItAndListedByItOnceSaved()
+        public void SheetAddedForAMaterialIsPresetToItAndListedByItOnceSaved()
         {
             var material = Open<IMaterial, MaterialContentViewModel>(Editor.Saved(Repository.CreateMaterial("Stahl")));
 
@@ -80,7 +80,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J14_SheetEditorGeneratesTheNameFromMaterialAndThicknessAndSavesTheSheet()
+        public void SheetEditorGeneratesTheNameFromMaterialAndThicknessAndSavesTheSheet()
         {
             var alu = Editor.Saved(Repository.CreateMaterial("Alu"));
             SavedSheet("Alu 1", 1, alu);
@@ -103,7 +103,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J14_ThicknessThatIsNoLengthOrNotAboveZeroIsRefused()
+        public void ThicknessThatIsNoLengthOrNotAboveZeroIsRefused()
         {
             var editor = Open<ISheet, SheetContentViewModel>(SavedSheet("Blech", 1.5, Editor.Saved(Repository.CreateMaterial("Stahl"))));
 
@@ -117,7 +117,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J15_SheetAttributesAreWrittenOnApplyAndADefaultValueIsReset()
+        public void SheetAttributesAreWrittenOnApplyAndADefaultValueIsReset()
         {
             var editor = Open<ISheet, SheetContentViewModel>(SavedSheet("Blech", 1, Editor.Saved(Repository.CreateMaterial("Stahl"))));
 
@@ -137,7 +137,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J16_MeasurementSetAddedFromASheetAMachineOrAToolGroupIsLinkedToIt()
+        public void MeasurementSetAddedFromASheetAMachineOrAToolGroupIsLinkedToIt()
         {
             var sheet = SavedSheet("Blech", 1, Editor.Saved(Repository.CreateMaterial("Stahl")));
             var machine = Editor.Saved(Repository.CreateMachine("M1"));
@@ -157,7 +157,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J17_RenamingAMachineRenamesItsToolList()
+        public void RenamingAMachineRenamesItsToolList()
         {
             var editor = Open<IMachine, MachineContentViewModel>(Editor.Saved(Repository.CreateMachine("M1")));
 
@@ -173,7 +173,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J18_ToolsTickedForAMachineAndToolsAddedFromItAreInItsToolList()
+        public void ToolsTickedForAMachineAndToolsAddedFromItAreInItsToolList()
         {
             Editor.Saved(Repository.CreateToolPiston("O1"));
             Editor.Saved(Repository.CreateToolPiston("O2"));
@@ -206,7 +206,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J19_FormularyAddedFromAMachineOrAToolGroupIsPresetToIt()
+        public void FormularyAddedFromAMachineOrAToolGroupIsPresetToIt()
         {
             var machine = Editor.Saved(Repository.CreateMachine("M1"));
             var upper = Editor.Saved(Repository.CreateToolPistonGroup("OG1"));
@@ -225,7 +225,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J20_UpperToolEditorChoosesTheGroupAndListsItsDefaultPairs()
+        public void UpperToolEditorChoosesTheGroupAndListsItsDefaultPairs()
         {
             Editor.Saved(Repository.CreateToolPistonGroup("OG1"));
             var piston = Editor.Saved(Repository.CreateToolPiston("O1"));
@@ -243,7 +243,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J20_LowerToolEditorReloadsItsPairListAfterApplyAndAddsAPairForTheTool()
+        public void LowerToolEditorReloadsItsPairListAfterApplyAndAddsAPairForTheTool()
         {
             Editor.Saved(Repository.CreateToolDieGroup("UG1"));
             var editor = Open<IToolDie, ToolDieContentViewModel>(Editor.Saved(Repository.CreateToolDie("U1")));
@@ -262,7 +262,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J21_TickingAToolPutsItIntoTheGroupAndUntickingTakesItOut()
+        public void TickingAToolPutsItIntoTheGroupAndUntickingTakesItOut()
         {
             var upper = Editor.Saved(Repository.CreateToolPistonGroup("OG1"));
             var other = Repository.CreateToolPiston("O2");
@@ -297,7 +297,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J37_EditSwitchReachesTheToolListCommandsAMachineEditorMadeOnlyWhenAsked()
+        public void EditSwitchReachesTheToolListCommandsAMachineEditorMadeOnlyWhenAsked()
         {
             var editor = Open<IMachine, MachineContentViewModel>(Editor.Saved(Repository.CreateMachine("M1")));
             var toggle = editor.ShowSelectedToolDieListCollectionCommand;

@@ -13,13 +13,13 @@ using Xunit;
 namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
 {
     /// <summary>
-    /// The measurement editors (J22-J27), the sheet picker (J28), the default tool pair (J29) and
-    /// the formulas (J30, J31), run as the bound views and the navigator run them.
+    /// The measurement editors, the sheet picker, the default tool pair and
+    /// the formulas, run as the bound views and the navigator run them.
     /// </summary>
     public class MeasurementJobTests : EditorTest
     {
         [Fact]
-        public void J22_ToolRelatedMeasurementsNeedTheirSheetKeepTheirReferencesAndASecondSetForThemIsRefused()
+        public void ToolRelatedMeasurementsNeedTheirSheetKeepTheirReferencesAndASecondSetForThemIsRefused()
         {
             Sheet("S2", 2, "Stahl");
             Editor.Saved(Editor.Repository.CreateToolPistonGroup("OW"));
@@ -54,7 +54,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J23_AMeasurementAddedAndEditedInTheTableIsSaved()
+        public void AMeasurementAddedAndEditedInTheTableIsSaved()
         {
             var bending = ToolGroupBending();
             Editor.Saved(Editor.Repository.CreateToolGroupBendingMeasurements(bending, 45, 1.23456, 0.12345));
@@ -79,7 +79,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J23_AnAngleIsAddedOnceExceptTwoHemsAndARowIsRemovedOnlyWhenSelectedAndConfirmedAndTakesItsErrorAlong()
+        public void AnAngleIsAddedOnceExceptTwoHemsAndARowIsRemovedOnlyWhenSelectedAndConfirmedAndTakesItsErrorAlong()
         {
             var measurements = Show<IToolGroupBending, ToolGroupBendingContentViewModel>(ToolGroupBending()).Measurements;
             Editor.Dialogs.Answer(90.0, 0.0, 90.0, 0.0, 0.0);
@@ -111,7 +111,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J24_NewMachineRelatedMeasurementsSaveTheirShorteningTableAndASecondSetForTheSamePairIsRefused()
+        public void NewMachineRelatedMeasurementsSaveTheirShorteningTableAndASecondSetForTheSamePairIsRefused()
         {
             MachineBending();
             Editor.Saved(Editor.Repository.CreateMachine("M2"));
@@ -137,7 +137,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J25_TheShorteningTableTakesANewRadiusAngleAndCellsAndReplacesTheSavedCells()
+        public void TheShorteningTableTakesANewRadiusAngleAndCellsAndReplacesTheSavedCells()
         {
             var bending = MachineBending();
             Editor.Saved(Editor.Repository.CreateMachineBendingShortening(bending, 90, 2, 1));
@@ -158,7 +158,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J25_DuplicatesAreRefusedOrSortedWhenEditedUnparsableCellTextIsDroppedAndRemovingNeedsARowAndEditing()
+        public void DuplicatesAreRefusedOrSortedWhenEditedUnparsableCellTextIsDroppedAndRemovingNeedsARowAndEditing()
         {
             var bending = MachineBending();
             Editor.Saved(Editor.Repository.CreateMachineBendingShortening(bending, 90, 2, 1));
@@ -195,7 +195,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J26_AnOffsetIsAddedOnceSavedSortedWhenEditedToADuplicateAndRemovedForARowWhileEditing()
+        public void AnOffsetIsAddedOnceSavedSortedWhenEditedToADuplicateAndRemovedForARowWhileEditing()
         {
             var zShortenings = ShowMachineBending(MachineBending()).ZShortenings;
             Editor.Dialogs.Answer(5.0, 5.0);
@@ -233,7 +233,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J27_AProductionRadiusAngleIsAddedOnceSavedRemovedForARowWhenConfirmedAndSortedWhenEdited()
+        public void AProductionRadiusAngleIsAddedOnceSavedRemovedForARowWhenConfirmedAndSortedWhenEdited()
         {
             var radii = ShowMachineBending(MachineBending()).ProductionRadii;
             Editor.Dialogs.Answer(90.0, 90.0);
@@ -265,7 +265,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J28_TheSheetPickerNarrowsByMaterialAndThicknessAndSelectsASingleRemainingSheet()
+        public void TheSheetPickerNarrowsByMaterialAndThicknessAndSelectsASingleRemainingSheet()
         {
             Sheet("S2", 2, "Stahl");
             Sheet("S3", 3, "Stahl");
@@ -286,7 +286,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J29_ANewDefaultToolPairOffersTheMeasuredToolsOfItsSheetAndASecondPairForTheSheetIsRefused()
+        public void ANewDefaultToolPairOffersTheMeasuredToolsOfItsSheetAndASecondPairForTheSheetIsRefused()
         {
             MeasuredTools();
             for (var pair = 0; pair < 2; pair++)
@@ -309,7 +309,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J29_AnUnmeasuredToolIsFlaggedAndEditModeCanBeToggledWhileThePairIsOpen()
+        public void AnUnmeasuredToolIsFlaggedAndEditModeCanBeToggledWhileThePairIsOpen()
         {
             var tools = MeasuredTools();
             var pair = Editor.Saved(Editor.Repository.CreateDefaultToolPair(tools.Sheet, tools.Piston, tools.Die));
@@ -323,7 +323,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J30_AMaterialFormulaIsStoredWithAPointAndShownWithTheCulturesComma()
+        public void AMaterialFormulaIsStoredWithAPointAndShownWithTheCulturesComma()
         {
             Editor.Saved(Editor.Repository.CreateMaterial("Stahl"));
             var editor = Add<FormularyContentViewModel>("für Werkstoffe");
@@ -338,7 +338,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J30_AFormularyNeedsTheReferencesOfItsAssignmentAndFormulasThatParse()
+        public void AFormularyNeedsTheReferencesOfItsAssignmentAndFormulasThatParse()
         {
             Editor.Saved(Editor.Repository.CreateMaterial("Stahl"));
             Editor.Saved(Editor.Repository.CreateMachine("M1"));
@@ -364,7 +364,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J31_TheFormularyTesterEvaluatesWithItsDefaultInputsAndAnInvalidFormulaOrInputBlocksTheTest()
+        public void TheFormularyTesterEvaluatesWithItsDefaultInputsAndAnInvalidFormulaOrInputBlocksTheTest()
         {
             var tester = new FormularyTesterViewModel();
             tester.TestFormula = "(0,5*w+r*t+o)/3";

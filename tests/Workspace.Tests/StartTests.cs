@@ -16,7 +16,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
     public class StartTests : EditorTest
     {
         [Fact]
-        public void J1_NavigatorOpensTheMaterialListSortedByName()
+        public void NavigatorOpensTheMaterialListSortedByName()
         {
             var repository = Editor.Repository;
             Editor.Saved(repository.CreateMaterial("S10"));
@@ -31,7 +31,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J37_HostSettingsChangeWhatAnOpenEditorShowsAndAllows()
+        public void HostSettingsChangeWhatAnOpenEditorShowsAndAllows()
         {
             var sheet = Editor.Saved(Editor.Repository.CreateSheet("Blech", 25.4));
             Editor.Events.GetEvent<ShowItemEvent<ISheet>>().Publish(sheet);

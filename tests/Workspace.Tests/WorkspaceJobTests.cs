@@ -23,7 +23,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         private const string SaveOrDiscard = "Sollen die geänderten Daten verworfen oder gespeichert werden?";
 
         [Fact]
-        public void J2_FormularyListsShowTheFormulariesOfTheirAssignment()
+        public void FormularyListsShowTheFormulariesOfTheirAssignment()
         {
             var repository = Editor.Repository;
             var material = Editor.Saved(repository.CreateMaterial("Stahl"));
@@ -47,7 +47,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J3_TheSelectedEntryOrARowOpensItsEditor()
+        public void TheSelectedEntryOrARowOpensItsEditor()
         {
             var stahl = Editor.Saved(Editor.Repository.CreateMaterial("Stahl"));
             var alu = Editor.Saved(Editor.Repository.CreateMaterial("Alu"));
@@ -67,7 +67,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J4_J7_ShowMaterialFromAModifiedSheetDiscardsAndOpensTheReloadedMaterial()
+        public void ShowMaterialFromAModifiedSheetDiscardsAndOpensTheReloadedMaterial()
         {
             var stahl = Editor.Saved(Editor.Repository.CreateMaterial("Stahl"));
             var sheet = Editor.Repository.CreateSheet("Blech", 2);
@@ -92,7 +92,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J5_ApplySavesTheEditAndIsRefusedWhileTheEditorHasAnError()
+        public void ApplySavesTheEditAndIsRefusedWhileTheEditorHasAnError()
         {
             OpenMaterial("Stahl");
             Assert.False(Editor.Workspace.ApplyCommand.CanExecute(null));
@@ -109,7 +109,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J6_CancelAsksAndDiscardsOnlyOnYes()
+        public void CancelAsksAndDiscardsOnlyOnYes()
         {
             OpenMaterial("Stahl");
             Material().NameViewModel.Value = "Edelstahl";
@@ -126,7 +126,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J7_AddWhileTheOpenEditorIsModifiedNeedsValidDataAndSaving()
+        public void AddWhileTheOpenEditorIsModifiedNeedsValidDataAndSaving()
         {
             OpenMaterial("Stahl");
             var editor = Material();
@@ -148,7 +148,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J8_LastContentTogglesBackAndStaysWhenLeavingIsCancelled()
+        public void LastContentTogglesBackAndStaysWhenLeavingIsCancelled()
         {
             Editor.Saved(Editor.Repository.CreateMaterial("Stahl"));
             Editor.Navigate("Werkstoffe");
@@ -170,10 +170,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         /// <summary>
-        /// J8 on the ribbon; on the way J6 cancels a new item (J9), which leaves only the last content.
+        /// The last content on the ribbon; on the way a new item is cancelled, which leaves only the last content.
         /// </summary>
         [Fact]
-        public void J8_RibbonFollowsALastContentDroppedWhileNothingIsShown()
+        public void RibbonFollowsALastContentDroppedWhileNothingIsShown()
         {
             var ribbon = new WorkspaceRibbonTabModel();
             Assert.False(ribbon.HasContentOrLastContent);
@@ -198,7 +198,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J9_AddFromTheListCreatesANewItemThatApplySaves()
+        public void AddFromTheListCreatesANewItemThatApplySaves()
         {
             Editor.Navigate("Werkstoffe");
             var list = List<IMaterial>();
@@ -217,7 +217,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J10_CopyFromTheListOrTheEditorNamesTheCopyAndFlagsASecondCopy()
+        public void CopyFromTheListOrTheEditorNamesTheCopyAndFlagsASecondCopy()
         {
             var stahl = Editor.Saved(Editor.Repository.CreateMaterial("Stahl"));
             Editor.Navigate("Werkstoffe");
@@ -236,7 +236,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J11_DeleteAsksOnceForSeveralItemsAndForTheOpenItem()
+        public void DeleteAsksOnceForSeveralItemsAndForTheOpenItem()
         {
             var repository = Editor.Repository;
             var a = Editor.Saved(repository.CreateMaterial("A"));
@@ -264,7 +264,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J32_FindListsNameMatchesAndAnEmptySearchShowsNothing()
+        public void FindListsNameMatchesAndAnEmptySearchShowsNothing()
         {
             Editor.Saved(Editor.Repository.CreateMaterial("Stahl"));
             var edelstahl = Editor.Saved(Editor.Repository.CreateMaterial("Edelstahl"));
@@ -287,7 +287,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J33_ReportsAndImportReportsAreShownAsText()
+        public void ReportsAndImportReportsAreShownAsText()
         {
             Editor.Events.GetEvent<ReportEvent>().Publish(new ReportEventArgs(ReportType.ShowReport, "Bericht", new[] { "Zeile 1", "Zeile 2" }));
             var report = Assert.IsType<ReportContentViewModel>(Editor.Content);
@@ -299,7 +299,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J34_ClosingTheApplicationIsCancelledWhenTheUserCancelsLeaving()
+        public void ClosingTheApplicationIsCancelledWhenTheUserCancelsLeaving()
         {
             OpenMaterial("Stahl");
             Material().NameViewModel.Value = "Edelstahl";
@@ -317,7 +317,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J35_CloseContentRequestAsksAndForceClearsWithoutAsking()
+        public void CloseContentRequestAsksAndForceClearsWithoutAsking()
         {
             OpenMaterial("Stahl");
             var editor = Material();
@@ -341,7 +341,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J36_UnsavedDataStateReportsAndSavesTheModifiedEditor()
+        public void UnsavedDataStateReportsAndSavesTheModifiedEditor()
         {
             var state = ServiceLocator.Current.GetInstance<IUnsavedDataState>();
             Assert.False(state.HasUnsavedData);
@@ -359,7 +359,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.Workspace.Tests
         }
 
         [Fact]
-        public void J38_TheDebugPageShowsTheSheets()
+        public void TheDebugPageShowsTheSheets()
         {
             var b1 = Editor.Saved(Editor.Repository.CreateSheet("B1", 1));
             var b2 = Editor.Saved(Editor.Repository.CreateSheet("B2", 2));
