@@ -152,9 +152,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     {
       if (HasItem)
       {
-        TEntity freshItem = Repository.LoadEntity<TEntity>(Item);
-
-        SetItem(freshItem);
+        SetItem(Repository.LoadEntity<TEntity>(Item));
       }
     }
 

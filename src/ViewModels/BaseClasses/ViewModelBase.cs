@@ -56,9 +56,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
       {
         if (!DesignMode.IsInDesignMode)
         {
-          IEnabledEditState enabledState = ServiceLocator.Current.GetInstance<IEnabledEditState>();
-
-          return enabledState.IsEditingEnabled;
+          return ServiceLocator.Current.GetInstance<IEnabledEditState>().IsEditingEnabled;
         }
 
         return false;

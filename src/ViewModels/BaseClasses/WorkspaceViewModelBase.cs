@@ -506,8 +506,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                (ContentViewModel as INeedsFlushToRepository).FlushToRepository();
             }
 
-            var repository = ServiceLocator.Current.GetInstance<IRepository>("LocalContext");
-            repository.SaveChanges();
+            ServiceLocator.Current.GetInstance<IRepository>("LocalContext").SaveChanges();
             ContentViewModel.Refresh();
 
             // New created content is no longer new after apply (new items are added to an ItemsCollection,
@@ -515,8 +514,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             // when the user saves the new configuration name or setting name).
             if (this.HasItemContent)
             {
-               IItemContentViewModel itemContentViewModel = ContentViewModel as IItemContentViewModel;
-               itemContentViewModel.IsNew = false;
+               (ContentViewModel as IItemContentViewModel).IsNew = false;
             }
 
             StatusMessage = Localization.GetLocalizedMelradexMessage(60619, "Geänderte Daten übernommen.");
@@ -560,21 +558,18 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             IItemContentViewModel itemContentViewModel = ContentViewModel as IItemContentViewModel;
             if (itemContentViewModel.IsNew)
             {
-               var repository = ServiceLocator.Current.GetInstance<IRepository>("LocalContext");
-               repository.RecreateInMemory();
+               ServiceLocator.Current.GetInstance<IRepository>("LocalContext").RecreateInMemory();
                itemContentViewModel.Clear();
             }
             else
             {
-               var repository = ServiceLocator.Current.GetInstance<IRepository>("LocalContext");
-               repository.RecreateInMemory();
+               ServiceLocator.Current.GetInstance<IRepository>("LocalContext").RecreateInMemory();
                contentViewModel.Refresh();
             }
          }
          else
          {
-            var repository = ServiceLocator.Current.GetInstance<IRepository>("LocalContext");
-            repository.RecreateInMemory();
+            ServiceLocator.Current.GetInstance<IRepository>("LocalContext").RecreateInMemory();
             contentViewModel.Refresh();
          }
 

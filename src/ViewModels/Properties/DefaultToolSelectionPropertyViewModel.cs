@@ -140,7 +140,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 {
                     var coatingDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetCoating);
                     var foilTypeDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetFoilType);
-                    var rotationDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetScratchFree);
+                    var scratchFreeDefinition = Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetScratchFree);
 
                     // Coating, foil type and scratch-free come from attribute definitions and are cast
                     // directly; a sheet whose attribute values are of another type throws here.
@@ -150,7 +150,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                          Precisions.PrecisionDoubleType,
                          (Coating)coatingDefinition.GetValue(selectedSheet),
                          (FoilType)foilTypeDefinition.GetValue(selectedSheet),
-                         (bool)rotationDefinition.GetValue(selectedSheet),
+                         (bool)scratchFreeDefinition.GetValue(selectedSheet),
                          ApplicationSettings.UnitSystemType);
 
                     // A set, because a tool can appear in several group pairs; it is used only for

@@ -60,8 +60,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         {
             public bool Equals(string name1, string name2)
             {
-                var result = string.Equals(name1, name2, System.StringComparison.CurrentCulture);
-                return result;
+                return string.Equals(name1, name2, System.StringComparison.CurrentCulture);
             }
 
             public int GetHashCode(string name)

@@ -76,9 +76,9 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                 // Falls back to properties declared on the parent's interfaces. If more than one
                 // interface has the name, the last match found wins.
-                foreach (var item in parent.GetType().GetInterfaces())
+                foreach (var interfaceType in parent.GetType().GetInterfaces())
                 {
-                    var interfaceProperty = TypeDescriptor.GetProperties(item).Find(propertyName, false);
+                    var interfaceProperty = TypeDescriptor.GetProperties(interfaceType).Find(propertyName, false);
                     if (interfaceProperty != null)
                     {
                         Property = interfaceProperty;
@@ -375,8 +375,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         {
             var baseValue = GetPropertyValue<object>();
             // Matched with Equals, so a boxed value type finds its entry.
-            var pair = ValuesSource.FirstOrDefault(pairs => Equals(pairs.Value, baseValue));
-            return pair;
+            return ValuesSource.FirstOrDefault(pair => Equals(pair.Value, baseValue));
         }
 
         protected virtual void SetConvertedPropertyValue()

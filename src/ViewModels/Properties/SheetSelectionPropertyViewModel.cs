@@ -131,12 +131,12 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                 if (!string.IsNullOrEmpty(value))
                 {
-                    double dValue;
+                    double parsedThickness;
                     // Text that does not parse leaves the previous thickness in place and raises
                     // no change.
-                    if (PhysicalValue.TryParse(value, PhysicalUnit.SystemLengthUnit, out dValue))
+                    if (PhysicalValue.TryParse(value, PhysicalUnit.SystemLengthUnit, out parsedThickness))
                     {
-                        thicknessFilter = dValue;
+                        thicknessFilter = parsedThickness;
 
                         OnFilterUpdate();
 

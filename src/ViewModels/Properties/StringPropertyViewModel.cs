@@ -1,7 +1,6 @@
 namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Properties
 {
     using System;
-    using System.ComponentModel;
     using System.Linq;
 
     using Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.BaseClasses;
@@ -41,7 +40,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                         // record-level rules apply to the new value.
                         this.SetConvertedPropertyValue();
 
-                        this.Error = ((IDataErrorInfo)this.Parent)[Property.Name];
+                        this.Error = this.Parent[Property.Name];
                         // Reads the stored value back, so the shown text reflects auto-correction
                         // or formatting. For example, "  A " becomes "A" when trimming is on.
                         this.value = this.GetConvertedPropertyValue();
@@ -149,8 +148,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         protected virtual void SetConvertedPropertyValue()
         {
-            var modifiedValue = GetAutoCorrectedValue(this.Value, this.AutoCorrectionModes);
-            this.SetPropertyValue(modifiedValue);
+            this.SetPropertyValue(GetAutoCorrectedValue(this.Value, this.AutoCorrectionModes));
         }
 
         protected static string GetAutoCorrectedValue(string oldValue, StringAutoCorrectionModes autoCorrectionModes)
