@@ -169,14 +169,14 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         public virtual string Error
         {
-            get { return ((IDataErrorInfo) DataErrorInfoBehavior).Error; }
+            get { return DataErrorInfoBehavior.Error; }
         }
 
         public string this[string propertyName]
         {
             get
             {
-                return ((IDataErrorInfo) DataErrorInfoBehavior)[propertyName];
+                return DataErrorInfoBehavior[propertyName];
             }
         }
 
@@ -281,16 +281,14 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             // the display text of one radius, and all cells are strings.
             DataColumn column            = new DataColumn("Angle", typeof(string));
             shorteningDataTable.Columns.Add(column);
-            foreach (var tempRadius in radii)
+            foreach (var radius in radii)
             {
-                var radius          = tempRadius;
                column       = new DataColumn(PhysicalValue.ConvertFromSystemLengthToDisplayValue(radius), typeof(string));
                shorteningDataTable.Columns.Add(column);
             }
 
-            foreach (var tempAngle in angles)
+            foreach (var angle in angles)
             {
-               var angle = tempAngle;
                DataRow row = shorteningDataTable.NewRow();
                // One slot per radius plus the angle cell; radius cells stay empty until an entry
                // with a shortening fills them.
@@ -663,18 +661,17 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
          
          foreach (DataRow row in shorteningTable.Rows)
          {
-            double radius = 0.0;
-            // The value parsed from column 0 is an angle in system angle units, even though it is
-            // stored in a variable named radius.
-            if(PhysicalValue.TryParse<double>((string)row[0], PhysicalUnit.SystemAngleUnit, out radius))
+            double angle = 0.0;
+            // The value parsed from column 0 is an angle in system angle units.
+            if(PhysicalValue.TryParse<double>((string)row[0], PhysicalUnit.SystemAngleUnit, out angle))
             {
                for (int i = 1; i < row.ItemArray.Length; ++i)
                {
                   DataColumn col = shorteningTable.Columns[i];
-                  double outResult;
+                  double radius;
                   // Columns whose header does not parse as a length are skipped along with their
                   // cells.
-                  if (PhysicalValue.TryParse<double>(col.ColumnName, PhysicalUnit.SystemLengthUnit, out outResult))
+                  if (PhysicalValue.TryParse<double>(col.ColumnName, PhysicalUnit.SystemLengthUnit, out radius))
                   {
                      var cellString = row[col] as string;
                      double value;
@@ -683,10 +680,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                      {
                         if (PhysicalValue.TryParse(cellString, PhysicalUnit.SystemLengthUnit, out value))
                         {
-                           // The arguments passed are the parent, the row angle held in radius,
+                           // The arguments passed are the parent, the row angle,
                            // the column radius and the cell value; this order must match
                            // CreateMachineBendingShortening.
-                           var shortening = Repository.CreateMachineBendingShortening(Parent, radius, outResult, value);
+                           var shortening = Repository.CreateMachineBendingShortening(Parent, angle, radius, value);
                            Repository.Add(shortening);
                         }
                      }

@@ -198,8 +198,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 {
                     // The returned flag is true only when a row was created. False means the angle
                     // was refused, and the user is told why.
-                    var intermediatePlateUsed = TryAddMeasurement(newAngle);
-                    if (!intermediatePlateUsed)
+                    var measurementAdded = TryAddMeasurement(newAngle);
+                    if (!measurementAdded)
                     {
                         //Meldung, dass die Zeile bereits vorhanden oder ein unzulässiger Wert verwendet wurde
                         if (Math.Abs(newAngle) < Precisions.PrecisionDoubleType)
@@ -219,7 +219,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         private bool TryAddMeasurement(double newAngle)
         {
-            var hasIntermediatePlate = false;
+            var measurementAdded = false;
             // The same display conversion feeds the comparison and the notification text, so the
             // count matches what the user sees.
             var newAngleString = PhysicalValue.ConvertFromSystemAngleToDisplayValue(newAngle);
@@ -242,10 +242,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 Repository.Add(toolGroupBendingMeasurements);
                 Sort();
                 IsModified = true;
-                hasIntermediatePlate = true;
+                measurementAdded = true;
             }
 
-            return hasIntermediatePlate;
+            return measurementAdded;
         }
 
         #endregion

@@ -191,24 +191,24 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
             foreach (ProductionRadiusViewModel viewModel in this.Items)
             {
-                double output;
-                if (PhysicalValue.TryParse(viewModel.InclusiveAngle, PhysicalUnit.SystemAngleUnit, out output) == false)
+                double inclusiveAngle;
+                if (PhysicalValue.TryParse(viewModel.InclusiveAngle, PhysicalUnit.SystemAngleUnit, out inclusiveAngle) == false)
                 {
                     // An angle that cannot be parsed sorts as 0, ahead of every valid angle.
-                    output = 0d;
+                    inclusiveAngle = 0d;
                 }
                 // Duplicate display strings are blocked in TryAddProductionRadius, but an edited
                 // angle may still parse to the same double as another row.
-                keyedItems.Add(new KeyValuePair<double, ProductionRadiusViewModel>(output, viewModel));
+                keyedItems.Add(new KeyValuePair<double, ProductionRadiusViewModel>(inclusiveAngle, viewModel));
             }
 
-            var list = keyedItems.OrderBy(pair => pair.Key).ToList();
+            var sortedItems = keyedItems.OrderBy(pair => pair.Key).ToList();
 
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < sortedItems.Count; i++)
 			{
                 // Moving the i-th smallest item to index i leaves items 0..i-1 already in place,
                 // so one pass sorts ascending; for angles 90, 30, 60 the moves give 30, 60, 90.
-                this.Items.Move(this.Items.IndexOf(list[i].Value), i);
+                this.Items.Move(this.Items.IndexOf(sortedItems[i].Value), i);
 		    }
         }
         #endregion
@@ -259,7 +259,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                 double input;
                 // The angle prompt limits input to an opening angle range of 1 to 180 degrees.
-                const AngleRange parameter = AngleRange.InclusiveAngle_1_To_180_Degree;
+                const AngleRange angleRange = AngleRange.InclusiveAngle_1_To_180_Degree;
 
                 if (this.RequestProvider.AngleInput(Localization.GetLocalizedMelradexMessage(60802,
                             "Eingabe eines neuen Öffnungswinkels"),
@@ -267,7 +267,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                             "Bitte geben Sie einen neuen Öffnungswinkel ein."),
                         Localization.GetLocalizedMelradexMessage(60804,
                             "Öffnungswinkel:"),
-                        parameter, out input))
+                        angleRange, out input))
                 {
                     if (this.TryAddProductionRadius(input) == false)
                     {
@@ -282,11 +282,11 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         private bool TryAddProductionRadius(double newAngle)
         {
             // Winkel-Wert in Anwender-Einheit umwandeln, damit die Duplikatsprüfung im Anwender-Wert erfolgt 
-            string test = PhysicalValue.ConvertFromSystemAngleToDisplayValue(newAngle);
+            string newAngleDisplayString = PhysicalValue.ConvertFromSystemAngleToDisplayValue(newAngle);
             // Prüfen ob ein ProductionRadius mit diesem Öffnungswinkel bereits im Datenbestand vorhanden ist.
             foreach (ProductionRadiusViewModel viewModel in this.Items)
             {
-                if (String.Equals(test,viewModel.InclusiveAngle))
+                if (String.Equals(newAngleDisplayString,viewModel.InclusiveAngle))
                 {
                     return false;
                 }

@@ -48,7 +48,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
       DataErrorInfoBehavior.Add(() => Items);
 
       this.addOffsetCommand = new DelegateCommand(this.AddOffsetAction, this.CanAddOffsetAction);
-      this.removeSelectedOffsetCommand = new DelegateCommand<Items.ZShorteningViewModel>(this.RemoveSelectedProductionRadiusAction, this.CanRemoveSelectedProductionRadiusAction);
+      this.removeSelectedOffsetCommand = new DelegateCommand<Items.ZShorteningViewModel>(this.RemoveSelectedOffsetAction, this.CanRemoveSelectedOffsetAction);
 
       if (!DesignMode.IsInDesignMode)
       {
@@ -196,25 +196,25 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     {
       // Keys are parsed offsets; an offset that fails to parse counts as 0. Rows with the same
       // key, e.g. two unparsable rows, keep their order among themselves.
-      List<KeyValuePair<double, Items.ZShorteningViewModel>> list = new List<KeyValuePair<double, Items.ZShorteningViewModel>>();
+      List<KeyValuePair<double, Items.ZShorteningViewModel>> keyedItems = new List<KeyValuePair<double, Items.ZShorteningViewModel>>();
       foreach (Items.ZShorteningViewModel item in this.Items)
       {
-        double doubleValue;
-        if (!PhysicalValue.TryParse(item.Offset, PhysicalUnit.SystemLengthUnit, out doubleValue))
+        double offset;
+        if (!PhysicalValue.TryParse(item.Offset, PhysicalUnit.SystemLengthUnit, out offset))
         {
-          doubleValue = 0;
+          offset = 0;
         }
 
-        list.Add(new KeyValuePair<double, Items.ZShorteningViewModel>(doubleValue, item));
+        keyedItems.Add(new KeyValuePair<double, Items.ZShorteningViewModel>(offset, item));
       }
 
-      List<KeyValuePair<double, Items.ZShorteningViewModel>> list1 = list.OrderBy(pair => pair.Key).ToList();
+      List<KeyValuePair<double, Items.ZShorteningViewModel>> sortedItems = keyedItems.OrderBy(pair => pair.Key).ToList();
 
       // Each sorted key is moved into its final slot in ascending order, so after step i the first
       // i+1 rows are in order. Offsets 5, 2, 9 become 2, 5, 9 after at most three moves.
-      for (int index = 0; index < list1.Count; index++)
+      for (int index = 0; index < sortedItems.Count; index++)
       {
-        this.Items.Move(this.Items.IndexOf(list1[index].Value), index);
+        this.Items.Move(this.Items.IndexOf(sortedItems[index].Value), index);
       }
     }
 
@@ -225,7 +225,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// </summary>
     /// <param name="viewModel">Beinhaltet den View Model, der entfernt werden soll.</param>
     /// <returns>Liefert <c>true</c>, wenn der Versatz entfernt werden kann ansonsten <c>false</c>.</returns>
-    private bool CanRemoveSelectedProductionRadiusAction(Items.ZShorteningViewModel viewModel)
+    private bool CanRemoveSelectedOffsetAction(Items.ZShorteningViewModel viewModel)
     {
       // Removal needs a selected row, whose offset the action reads, and editing enabled.
       return viewModel != null && this.IsEditingEnabled;
@@ -235,7 +235,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// Aktion zum Entfernen eines Versatzes.
     /// </summary>
     /// <param name="viewModel">Beinhaltet den View Model, der entfernt werden soll.</param>
-    private void RemoveSelectedProductionRadiusAction(Items.ZShorteningViewModel viewModel)
+    private void RemoveSelectedOffsetAction(Items.ZShorteningViewModel viewModel)
     {
       // Deletion happens only after the user confirms. The row is removed from the repository
       // rather than from Items, so the list must update through the repository. RequestProvider is
