@@ -479,15 +479,15 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 {
                     // check if coating, foil and scratch-free definitions exist for material
                     var coatingTypeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetCoating);
-                    var completeLaminateTypeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetFoilType);
-                    var temperGradeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetScratchFree);
+                    var foilTypeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetFoilType);
+                    var scratchFreeDefinition = this.Repository.GetAttributeDefinition(MelradexAttributeDefinitionType.SheetScratchFree);
 
                     // get tool group pairs
                     var toolGroupPairs =
                         this.Repository.GetToolGroupPairs(sheet.Material.Name, sheet.Thickness, Precisions.PrecisionDoubleType,
                                                           (Coating)coatingTypeDefinition.GetValue(sheet),
-                                                          (FoilType)completeLaminateTypeDefinition.GetValue(
-                                                              sheet), (bool)temperGradeDefinition.GetValue(sheet),
+                                                          (FoilType)foilTypeDefinition.GetValue(
+                                                              sheet), (bool)scratchFreeDefinition.GetValue(sheet),
                                                           ApplicationSettings.UnitSystemType);
                     var toolGroupPairFound = false;
 

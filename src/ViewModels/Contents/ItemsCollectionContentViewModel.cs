@@ -1,6 +1,5 @@
 namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels.Contents
 {
-    using System.ComponentModel;
     using System.Windows.Input;
 
     using BaseClasses;
@@ -138,7 +137,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         /// </summary>
         public virtual string Error
         {
-            get { return ((IDataErrorInfo)DataErrorInfoBehavior).Error; }
+            get { return DataErrorInfoBehavior.Error; }
         }
 
         /// <summary>
@@ -147,7 +146,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         /// <param name="propertyName">The name.</param>
         public virtual string this[string propertyName]
         {
-            get { return ((IDataErrorInfo)DataErrorInfoBehavior)[propertyName]; }
+            get { return DataErrorInfoBehavior[propertyName]; }
         }
 
         #endregion

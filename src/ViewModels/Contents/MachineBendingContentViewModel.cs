@@ -326,9 +326,9 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     {
       // A machine change returns early, so only the sheet command is checked after that. Both
       // commands are refreshed because their CanExecute depends on whether the property is set.
-      string machinePropertyName = PropertySupport.ExtractPropertyName(() => this.Item.Machine);
+      string propertyName = PropertySupport.ExtractPropertyName(() => this.Item.Machine);
 
-      if (itemPropertyName.Equals(machinePropertyName, StringComparison.Ordinal))
+      if (itemPropertyName.Equals(propertyName, StringComparison.Ordinal))
       {
         if (this.showMachineCommand != null)
         {
@@ -338,9 +338,9 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         return;
       }
 
-      machinePropertyName = PropertySupport.ExtractPropertyName(() => this.Item.Sheet);
+      propertyName = PropertySupport.ExtractPropertyName(() => this.Item.Sheet);
       // The variable is reused here for the sheet property name.
-      if (itemPropertyName.Equals(machinePropertyName, StringComparison.Ordinal) && this.showSheetCommand != null)
+      if (itemPropertyName.Equals(propertyName, StringComparison.Ordinal) && this.showSheetCommand != null)
       {
         this.showSheetCommand.RaiseCanExecuteChanged();
       }
@@ -472,10 +472,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// <param name="e">Beinhaltet die Argument des Ereignisses.</param>
     private void OnCheckSelectionPropertyViewModels(object sender, PropertyChangedEventArgs e)
     {
-      var labelValuesProperty = PropertySupport.ExtractPropertyName(() => this.SheetViewModel.Value);
+      var valuePropertyName = PropertySupport.ExtractPropertyName(() => this.SheetViewModel.Value);
       // Both selection controls share this handler but only the name of the Value property is
       // compared, so a change of either the sheet or the machine selection triggers the check.
-      if (string.Equals(e.PropertyName, labelValuesProperty, StringComparison.Ordinal))
+      if (string.Equals(e.PropertyName, valuePropertyName, StringComparison.Ordinal))
       {
         this.CheckData();
       }
@@ -487,12 +487,12 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     private void CheckData()
     {
       string errorMessage = string.Empty;
-      ICollection<IMachineBending> list = this.Repository.GetMachineBendings();
+      ICollection<IMachineBending> machineBendings = this.Repository.GetMachineBendings();
       // The repository also holds the edited item itself, so a count of 1 is the normal case and
       // only a count above 1 means a second entry exists for the same sheet and machine. Sheet and
       // machine are compared by reference, and two entries that both have null for both also count
       // as a duplicate.
-      int count = list.Count(machineBending => machineBending.Sheet == this.Item.Sheet && machineBending.Machine == this.Item.Machine);
+      int count = machineBendings.Count(machineBending => machineBending.Sheet == this.Item.Sheet && machineBending.Machine == this.Item.Machine);
       if (count > 1)
       {
         errorMessage = Localization.GetLocalizedMelradexMessage(60773, "Für dieses Blech und diese Maschine sind bereits maschinenbezogene Messwerte vorhanden.");

@@ -126,16 +126,16 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         {
             get 
             {
-                List<string> machineNameList = new List<string>();
+                List<string> machineTypeNames = new List<string>();
 
                 // Builds the display names of all MachineBendType values and sorts them
                 // alphabetically. Their order therefore need not match the enum order.
                 foreach (var enumValue in System.Enum.GetValues(typeof(MachineBendType)))
                 {
-                    machineNameList.Add(Infrastructure.BaseClasses.Convert.ConvertToString((MachineBendType)enumValue));
+                    machineTypeNames.Add(Infrastructure.BaseClasses.Convert.ConvertToString((MachineBendType)enumValue));
                 }
-                machineNameList.Sort();
-                return machineNameList;
+                machineTypeNames.Sort();
+                return machineTypeNames;
             }
         }
 
@@ -467,7 +467,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                 // A null group is passed, so the new piston gets no group and only the machine's
                 // tool list as its target.
-                this.EventAggregator.GetEvent<AddItemEvent>().Publish(new AddToolPistonEventArgs((IToolPistonGroup)null, this.Item.ToolList));
+                this.EventAggregator.GetEvent<AddItemEvent>().Publish(new AddToolPistonEventArgs(null, this.Item.ToolList));
             }
         }
 
@@ -484,7 +484,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                 // A null group is passed, so the new die gets no group and only the machine's tool
                 // list as its target.
-                this.EventAggregator.GetEvent<AddItemEvent>().Publish(new AddToolDieEventArgs((IToolDieGroup)null, this.Item.ToolList));
+                this.EventAggregator.GetEvent<AddItemEvent>().Publish(new AddToolDieEventArgs(null, this.Item.ToolList));
             }
         }
 

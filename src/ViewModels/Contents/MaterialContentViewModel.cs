@@ -94,19 +94,19 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     /// becomes the current item.
     /// </summary>
     public void SetNewItem() {
-      var materialViewModel = Repository.CreateMaterial(Localization.GetLocalizedMelradexMessage(60637, "Neuer Werkstoff"));
-      Repository.Add(materialViewModel);
-      SetNewItem(materialViewModel);
+      var newMaterial = Repository.CreateMaterial(Localization.GetLocalizedMelradexMessage(60637, "Neuer Werkstoff"));
+      Repository.Add(newMaterial);
+      SetNewItem(newMaterial);
     }
 
     public void SetNewItemCopy(IMaterial item) {
-      var newDisplayItem = item.Copy();
+      var newItem = item.Copy();
       // The copy's name comes from a localized pattern whose {0} is the source name. With the
       // default text, "Steel" becomes "Kopie von Steel".
-      newDisplayItem.Name = string.Format(Localization.GetLocalizedMelradexMessage(60635, "Kopie von {0}"), item.Name);
-      Repository.Add(newDisplayItem);
+      newItem.Name = string.Format(Localization.GetLocalizedMelradexMessage(60635, "Kopie von {0}"), item.Name);
+      Repository.Add(newItem);
 
-      SetNewItem(newDisplayItem);
+      SetNewItem(newItem);
     }
 
     protected override void OnEditEnabledChanged() {

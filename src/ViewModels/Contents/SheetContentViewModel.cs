@@ -64,20 +64,20 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             toolGroupBendingsCollectionViewModel = new ToolGroupBendingsCollectionViewModel(
                 () => Repository.GetToolGroupBendings())
             {
-                ItemFilter = Item => HasItem ? IsItem(Item.Sheet) : false
+                ItemFilter = item => HasItem ? IsItem(item.Sheet) : false
             };
 
             machineBendingsCollectionViewModel = new MachineBendingsCollectionViewModel(
                 () => Repository.GetMachineBendings())
             {
-                ItemFilter = Item => HasItem ? IsItem(Item.Sheet) : false
+                ItemFilter = item => HasItem ? IsItem(item.Sheet) : false
             };
 
             sheetsCollectionViewModel = new SheetsCollectionViewModel(() => Repository.GetSheets())
             {
                 ItemFilter =
-                    Item =>
-                    HasItem ? !IsItem(Item) && this.Item.Material != null && this.Item.Material == Item.Material : false,
+                    item =>
+                    HasItem ? !IsItem(item) && this.Item.Material != null && this.Item.Material == item.Material : false,
                 ShowItemsOnly = true,
             };
 

@@ -93,7 +93,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                 var toolDieGroups = Repository.GetToolDieGroups().ToList();
                 // string.Compare is culture-based rather than alphanumeric, so "G10" sorts before
-                // "G2" here, while the selection at 167 uses AlphaNumericComparer and puts "G2"
+                // "G2" here, while the group selection below uses AlphaNumericComparer and puts "G2"
                 // first.
                 toolDieGroups.Sort((a, b) => string.Compare(a.Name, b.Name));
                 return toolDieGroups;
@@ -174,7 +174,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         {
             if (HasItem)
             {
-                // The pairs list is refreshed before the change notification at 169, so bindings
+                // The pairs list is refreshed before the change notification at the end, so bindings
                 // read the filtered list for the new item.
                 defaultToolPairsCollectionViewModel.Refresh();
 

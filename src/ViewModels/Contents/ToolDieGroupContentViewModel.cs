@@ -19,7 +19,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     public class ToolDieGroupContentViewModel : ItemContentViewModel<IToolDieGroup> {
         private readonly DelegateCommand addToolCommand;
 
-        private readonly DelegateCommand showSelectedToolDieGroupCommand;
+        private readonly DelegateCommand showSelectedToolDiesCollectionCommand;
 
         private readonly DelegateCommand addToolGroupBendingCommand;
 
@@ -44,7 +44,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                 AddToolAction, CanAddToolAction
             );
 
-            showSelectedToolDieGroupCommand = new DelegateCommand(ShowSelectedToolDieGroupsCollection, CanShowSelectedToolDieGroupsCollection);
+            showSelectedToolDiesCollectionCommand = new DelegateCommand(ShowSelectedToolDiesCollection, CanShowSelectedToolDiesCollection);
 
             addToolGroupBendingCommand = new DelegateCommand(
                 AddToolGroupBendingAction, CanAddToolGroupBendingAction
@@ -87,7 +87,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         }
 
         public ICommand ShowSelectedToolDiesCollectionCommand {
-            get { return showSelectedToolDieGroupCommand; }
+            get { return showSelectedToolDiesCollectionCommand; }
         }
 
         public ICommand AddToolGroupBendingCommand {
@@ -162,7 +162,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             base.OnEditEnabledChanged();
 
             addToolCommand.RaiseCanExecuteChanged();
-            showSelectedToolDieGroupCommand.RaiseCanExecuteChanged();
+            showSelectedToolDiesCollectionCommand.RaiseCanExecuteChanged();
             addToolGroupBendingCommand.RaiseCanExecuteChanged();
             addToolGroupFormularyCommand.RaiseCanExecuteChanged();
         }
@@ -211,12 +211,12 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             }
         }
 
-        private bool CanShowSelectedToolDieGroupsCollection() {
+        private bool CanShowSelectedToolDiesCollection() {
             return HasItem && IsEditingEnabled;
         }
 
-        private void ShowSelectedToolDieGroupsCollection() {
-            if (CanShowSelectedToolDieGroupsCollection()) {
+        private void ShowSelectedToolDiesCollection() {
+            if (CanShowSelectedToolDiesCollection()) {
                 // Toggles between showing only the dies of this group and showing all dies.
                 ToolDiesCollectionViewModel.IsFilterActive = !ToolDiesCollectionViewModel.IsFilterActive;
             }
@@ -224,24 +224,24 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         private void SetCollectionAssignment(CollectionItemViewModel<IToolDie> itemViewModel) {
             var toolDieGroup = Item;
-            var toolDie = itemViewModel as ToolDieViewModel;
+            var toolDieViewModel = itemViewModel as ToolDieViewModel;
             // Remembers the modified flag so that wiring up or pre-checking an assignment while
             // loading does not mark the group as modified; only a later user toggle does that,
             // through the callback.
             var oldIsModified = IsModified;
 
-            if (toolDie.CollectionAssignment == null) {
+            if (toolDieViewModel.CollectionAssignment == null) {
                 // The behavior is created only once per tool die view model and is kept across
                 // reloads; its callback sets IsModified whenever the assignment is changed
                 // afterwards.
-                toolDie.CollectionAssignment = new ToolDieGroupViewModelBehavior(toolDieGroup, toolDie.Item, () => { IsModified = true; });
+                toolDieViewModel.CollectionAssignment = new ToolDieGroupViewModelBehavior(toolDieGroup, toolDieViewModel.Item, () => { IsModified = true; });
             }
 
             // Only dies that already point to this group are pre-checked; an existing check is
             // never cleared here, so a die that no longer belongs keeps its previous checked
             // state.
-            if (ReferenceEquals(Item, toolDie.Item.ToolDieGroup)) {
-                toolDie.CollectionAssignment.IsChecked = true;
+            if (ReferenceEquals(Item, toolDieViewModel.Item.ToolDieGroup)) {
+                toolDieViewModel.CollectionAssignment.IsChecked = true;
             }
 
             IsModified = oldIsModified;

@@ -18,7 +18,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
     public class ToolPistonGroupContentViewModel : ItemContentViewModel<IToolPistonGroup>
     {
         private readonly DelegateCommand addToolCommand;
-        private readonly DelegateCommand showSelectedToolPistonGroupCommand;
+        private readonly DelegateCommand showSelectedToolPistonsCollectionCommand;
         private readonly DelegateCommand addToolGroupBendingCommand;
         private readonly DelegateCommand addToolGroupFormularyCommand;
 
@@ -39,8 +39,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             DataErrorInfoBehavior.Add(NameViewModel, () => NameViewModel);
 
             addToolCommand = new DelegateCommand(AddToolAction, CanAddToolAction);
-            showSelectedToolPistonGroupCommand = new DelegateCommand(ShowSelectedToolPistonGroupsCollection,
-                                                                     CanShowSelectedToolPistonGroupsCollection);
+            showSelectedToolPistonsCollectionCommand = new DelegateCommand(ShowSelectedToolPistonsCollection,
+                                                                     CanShowSelectedToolPistonsCollection);
             addToolGroupBendingCommand = new DelegateCommand(AddToolGroupBendingAction,
                                                              CanAddToolGroupBendingAction);
             addToolGroupFormularyCommand = new DelegateCommand(AddFormularyAction, CanAddFormularyAction);
@@ -76,7 +76,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
         public ICommand ShowSelectedToolPistonsCollectionCommand
         {
-            get { return showSelectedToolPistonGroupCommand; }
+            get { return showSelectedToolPistonsCollectionCommand; }
         }
 
         public ICommand AddToolGroupBendingCommand
@@ -190,7 +190,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         {
             base.OnEditEnabledChanged();
             addToolCommand.RaiseCanExecuteChanged();
-            showSelectedToolPistonGroupCommand.RaiseCanExecuteChanged();
+            showSelectedToolPistonsCollectionCommand.RaiseCanExecuteChanged();
             addToolGroupBendingCommand.RaiseCanExecuteChanged();
             addToolGroupFormularyCommand.RaiseCanExecuteChanged();
         }
@@ -243,14 +243,14 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             }
         }
 
-        private bool CanShowSelectedToolPistonGroupsCollection()
+        private bool CanShowSelectedToolPistonsCollection()
         {
             return HasItem && IsEditingEnabled;
         }
 
-        private void ShowSelectedToolPistonGroupsCollection()
+        private void ShowSelectedToolPistonsCollection()
         {
-            if (CanShowSelectedToolPistonGroupsCollection())
+            if (CanShowSelectedToolPistonsCollection())
             {
                 // Toggles between all tools and only those this group filters for.
                 ToolPistonsCollectionViewModel.IsFilterActive = !ToolPistonsCollectionViewModel.IsFilterActive;

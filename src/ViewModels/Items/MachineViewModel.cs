@@ -81,8 +81,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         OnPropertyChanged(() => Name);
       }
 
-      var coilIdProperty = PropertySupport.ExtractPropertyName(() => Item.MachineBendType);
-      if (itemPropertyName.Equals(coilIdProperty, StringComparison.Ordinal)) {
+      var machineBendTypeProperty = PropertySupport.ExtractPropertyName(() => Item.MachineBendType);
+      if (itemPropertyName.Equals(machineBendTypeProperty, StringComparison.Ordinal)) {
         // Cache the display text here; MachineTypeName only wraps this string.
         machineBendTypeName = Melradex.Software.Cad.SheetMetal.DataEditor.Infrastructure.BaseClasses.Convert.ConvertToString(Item.MachineBendType);
         OnPropertyChanged(() => MachineTypeName);
