@@ -34,7 +34,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace
             // The workspace view is created when the region appears, not right away.
             IRegionManager regionManager = ServiceLocator.Current.GetInstance<IRegionManager>();
 
-            (regionManager as IRegionManager)
+            regionManager
                 .RegisterViewWithRegion("WorkSpaceRegion", typeof(WorkspaceView));
 
             // The named object registration lets region navigation create the tab by this name.

@@ -24,10 +24,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Utility
             if (item != null)
             {
                 var attributeDataViewModel = (AttributeDataViewModel)item;
-                var defintion = attributeDataViewModel.AttributeDefinition;
+                var definition = attributeDataViewModel.AttributeDefinition;
                 // With no definition or a null value the type cannot be read, so the base
                 // selection is used.
-                if (defintion != null && attributeDataViewModel.Value != null)
+                if (definition != null && attributeDataViewModel.Value != null)
                 {
                     var type = attributeDataViewModel.Value.GetType();
                     // A boxed bool? reports its type as bool, so the first check is what matches.

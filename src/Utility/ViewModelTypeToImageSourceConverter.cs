@@ -34,11 +34,10 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Utility
         {
             // The binding must pass a Type, usually the view model's type, and anything else
             // throws.
-            var t = value as Type;
-            if (t == null)
+            var viewModelType = value as Type;
+            if (viewModelType == null)
                 throw new InvalidOperationException("The target must be a Type");
 
-            var imageFolder = this.imageFolder;
             UriKind sourceUriKind = UriKind.Absolute;
             bool isLargeImage = true;
             var subParameter = parameter as string;
@@ -59,7 +58,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Utility
             Uri result = null;
             Tuple<string, string> images = null;
              // Types not in the map give null, which leaves the bound image empty.
-             if (imageMap.TryGetValue(t, out images))
+             if (imageMap.TryGetValue(viewModelType, out images))
             {
                 // Path.Combine joins with a backslash, for example
                 // ".../Images\Materials_Small.png", and that string is parsed as the absolute URI.

@@ -82,7 +82,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
                     if (workSpaceViewModel != null)
                     {
-                        WorkspaceViewModel.PropertyChanged += OnPropertyChanged;
+                        WorkspaceViewModel.PropertyChanged += OnWorkspaceViewModelPropertyChanged;
                     }
                 }
                 
@@ -90,7 +90,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             }
         }
 
-        private void OnPropertyChanged(object s, System.ComponentModel.PropertyChangedEventArgs e)
+        private void OnWorkspaceViewModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // A new content view model can change both flags, so both notifications are raised.
             if (e.PropertyName.Equals(PropertySupport.ExtractPropertyName(() => WorkspaceViewModel.ContentViewModel), StringComparison.Ordinal))

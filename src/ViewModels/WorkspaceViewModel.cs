@@ -970,7 +970,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             // checked, because its editor is discarded anyway. In that case
             // shouldRefreshContentViewModel stays false due to the short-circuit below, so the
             // items are used as passed.
-            var leaveContentViewModelWithoutCheckArgs = false;
+            var leaveContentViewModelWithoutCheck = false;
 
             if (eventArgs.Items.Count == 1 && HasItemContent)
             {
@@ -978,13 +978,13 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
                 if (itemContentViewModel != null)
                 {
-                    leaveContentViewModelWithoutCheckArgs = itemContentViewModel.IsItem(eventArgs.Items.FirstOrDefault());
+                    leaveContentViewModelWithoutCheck = itemContentViewModel.IsItem(eventArgs.Items.FirstOrDefault());
                 }
             }
 
             var shouldRefreshContentViewModel = false;
 
-            if (leaveContentViewModelWithoutCheckArgs || TryLeaveContentViewModel(false, out shouldRefreshContentViewModel))
+            if (leaveContentViewModelWithoutCheck || TryLeaveContentViewModel(false, out shouldRefreshContentViewModel))
             {
                 string message = "";
 
@@ -1011,7 +1011,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
                     // The open editor shows a deleted item, so all contents are cleared. In the
                     // other case only the stored previous content is dropped, so it cannot be
                     // reopened.
-                    if (leaveContentViewModelWithoutCheckArgs)
+                    if (leaveContentViewModelWithoutCheck)
                     {
                         ClearContentViewModels();
                     }

@@ -17,9 +17,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Views.Cont
         /// so such columns are bound through the row indexer instead.
         /// </summary>
         private void dataGridShorteningDataTableEventHandler(object sender, DataGridAutoGeneratingColumnEventArgs e) {
-            string propertyName = e.PropertyName;
             // Names without a dot keep the column the grid generated.
-            if (propertyName.IndexOf('.') > -1) {
+            if (e.PropertyName.IndexOf('.') > -1) {
                 // A name like "T.1" becomes path "[T.1]", read as one key rather than two nested
                 // properties.
                 e.Column = new DataGridTextColumn {

@@ -8,7 +8,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Views.Cont
     public partial class MeasurementsCollectionDataView : UserControl {
 
         public MeasurementsCollectionDataView() {
-            // Loads the XAML; ProdctionRadiiGrid and its columns stay null until then.
+            // Loads the XAML; MeasurementsGrid and its columns stay null until then.
             InitializeComponent();
         }
     }

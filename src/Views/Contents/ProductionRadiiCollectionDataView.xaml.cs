@@ -8,7 +8,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.Views.Cont
     public partial class ProductionRadiiCollectionDataView : UserControl {
 
         public ProductionRadiiCollectionDataView() {
-            // Loads the XAML; ProdctionRadiiGrid and RadiusColumn stay null until then.
+            // Loads the XAML; ProductionRadiiGrid and RadiusColumn stay null until then.
             InitializeComponent();
         }
     }
