@@ -93,8 +93,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
             {
                 var toolDieGroups = Repository.GetToolDieGroups().ToList();
                 // string.Compare is culture-based rather than alphanumeric, so "G10" sorts before
-                // "G2" here, while the group selection below uses AlphaNumericComparer and puts "G2"
-                // first.
+                // "G2" here, while the group selection below uses AlphaNumericComparer and puts
+                // "G2" first.
                 toolDieGroups.Sort((a, b) => string.Compare(a.Name, b.Name));
                 return toolDieGroups;
             }
@@ -174,8 +174,8 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
         {
             if (HasItem)
             {
-                // The pairs list is refreshed before the change notification at the end, so bindings
-                // read the filtered list for the new item.
+                // The pairs list is refreshed before the change notification at the end, so
+                // bindings read the filtered list for the new item.
                 defaultToolPairsCollectionViewModel.Refresh();
 
                 // The current tool is left out of the known names, so keeping its own name is not

@@ -40,7 +40,7 @@ namespace Melradex.Software.Cad.SheetMetal.DataEditor.ModuleWorkspace.ViewModels
 
             addToolCommand = new DelegateCommand(AddToolAction, CanAddToolAction);
             showSelectedToolPistonsCollectionCommand = new DelegateCommand(ShowSelectedToolPistonsCollection,
-                                                                     CanShowSelectedToolPistonsCollection);
+                                                                           CanShowSelectedToolPistonsCollection);
             addToolGroupBendingCommand = new DelegateCommand(AddToolGroupBendingAction,
                                                              CanAddToolGroupBendingAction);
             addToolGroupFormularyCommand = new DelegateCommand(AddFormularyAction, CanAddFormularyAction);
